@@ -1,0 +1,86 @@
+using System;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Runtime.InteropServices;
+
+namespace UtilsLib
+{
+    /// <summary>
+    /// Resolves a printer's IPv4 address, host name, hardware address and IPv6 address from either
+    /// an IP literal or a host name given to the constructor.
+    /// </summary>
+    public class CJNetworkDetails
+    {
+        [DllImport("iphlpapi.dll", EntryPoint = "SendARP", ExactSpelling = true)]
+        static extern int SendARP(int DestIP, int SrcIP, byte[] pMacAddr, ref int PhyAddrLen);
+        public string Hostname { get; set; }
+        public IPAddress IPV6Addresss { get; set; }
+        public string MacAddress { get; set; }
+        public IPAddress IPV4Addresss { get; set; }
+        IPAddress IPAddress;
+        public CJNetworkDetails(string ipOrHostName)
+        {
+            // An IP literal is used directly. Anything else is resolved through DNS and must yield
+            // at least two addresses.
+            if (IPAddress.TryParse(ipOrHostName, out IPAddress))
+            {
+                IPV4Addresss = IPAddress;
+
+            }
+            else
+                IPAddress = GETIPV4(ipOrHostName);
+
+            // The hardware address is looked up before the host name, because CompareHost_Mac
+            // needs both.
+            MacAddress = GetMacAddress(IPAddress).ToString();
+            Hostname = GetHostName(IPAddress);
+            CompareHost_Mac();
+            if (IPV4Addresss == null)
+
+                IPV4Addresss = GETIPV4(Hostname);
+
+            IPV6Addresss = GETIPV6(Hostname);
+
+        }
+        public static PhysicalAddress GetMacAddress(IPAddress ipAddress)
+        {
+            int macAddrLen = 6;
+            byte[] macAddress = new byte[6];
+            // The address bytes are packed into an int in their existing order, the order the
+            // native ARP call expects on little-endian Windows.
+            SendARP(System.BitConverter.ToInt32(ipAddress.GetAddressBytes(), 0), 0, macAddress, ref macAddrLen);
+
+            return new PhysicalAddress(macAddress);
+
+        }
+        public string GetHostName(IPAddress ipAddress)
+        {
+            return Dns.GetHostEntry(ipAddress).HostName;
+
+        }
+        public static IPAddress GETIPV4(string hostname)
+        {
+            // This takes the second DNS result. It throws when DNS returns fewer than two
+            // addresses.
+            return Dns.GetHostAddresses(hostname)[1];  // For IPV4 LAN
+
+        }
+        public static IPAddress GETIPV6(string hostname)
+        {
+            // This takes the first DNS result and throws when DNS returns none.
+            return Dns.GetHostAddresses(hostname)[0];  // For IPV6 LAN
+
+        }
+
+        private void CompareHost_Mac()
+        {
+            // Example: with MAC "001122AABBCC" and host "PRN001122AABBCC", the host becomes
+            // "PRNAABBCC", keeping only the last six characters of the MAC.
+            if (Hostname.Contains(MacAddress) && MacAddress.Length > 6)
+            {
+                Hostname = Hostname.Replace(MacAddress, MacAddress.Substring(MacAddress.Length -6));
+
+            }
+        }
+    }
+}

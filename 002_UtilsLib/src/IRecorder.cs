@@ -1,0 +1,22 @@
+namespace UtilsLib
+{
+    /// <summary>
+    /// Listed from least to most verbose.
+    /// </summary>
+    public enum RecorderLogLevel
+    {
+        Error,
+        Information,
+        Debug
+    }
+
+    public interface IRecorder
+    {
+        string OutputPath { get; set; }
+        /// <summary>
+        /// On failure, returns false and explains why in errorMessage.
+        /// </summary>
+        bool Record(string outputPath, out string errorMessage);
+        bool IsSupported();
+    }
+}

@@ -1,0 +1,330 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using LogUtilLib;
+using System.Reflection;
+using System.Drawing;
+using System.Text.RegularExpressions;
+using System.Drawing.Imaging;
+using System.Diagnostics;
+using System.IO.Compression;
+using UtilsLib.Common;
+using Convert = UtilsLib.Common.Convert;
+
+namespace UtilsLib
+{
+    public class PrintJobUtils
+    {
+        #region "Members"
+
+        private static byte[] _printJobData = new byte[0];
+        public static bool IsmonoChrome = false;
+        public static bool IsCompressedGzip = false;
+        public static int _printerUpTime;
+        public static int _timeAtCreation;
+        public static int _timeAtProcessing;
+        public static int _timeAtCompleted;
+        #endregion
+        public static string JobfileName;
+        public string JobID;
+        public const string jobExtension = ".jpeg";
+
+        //File will be saved in PRNJOBdir or specified file path
+        public static string CreateJobFile(string printJobDir)
+        {
+            string jobFilename;
+            if (PrintJobManager.Jobid != null)
+            {
+                jobFilename = string.Format("Job{0:0000}", PrintJobManager.Jobid);
+            }
+            else
+            {
+                CreateJobID(printJobDir);
+                jobFilename = string.Format("Job{0:0000}", PrintJobManager.Jobid);
+            }
+            string printJobFilename = printJobDir + jobFilename;
+            return printJobFilename;
+        }
+
+        public string GetCurrentJobID()
+        {
+            return PrintJobManager.Jobid;
+        }
+
+        public static void ProcessMonochrome(byte[] data)
+        {
+            string Data_1 = System.Text.Encoding.UTF8.GetString(data);
+            if (Data_1.Contains("monochrome"))
+            {
+                IsmonoChrome = true;
+            }
+        }
+        public static void IsCompression(byte[] data)
+        {
+            string Data_1 = System.Text.Encoding.UTF8.GetString(data);
+            if (Data_1.Contains("compression") && Data_1.Contains("gzip"))
+            {
+                IsCompressedGzip = true;
+            }
+        }
+
+
+        //Create JobId
+        public static void CreateJobID(string printJobDir)
+        {
+            ILog log = new LogManager(MethodInfo.GetCurrentMethod());
+            long currentJobID = 0;
+            if (Directory.Exists(printJobDir))
+            {
+                List<string> filesCreated = new List<string>();
+                const string searchPattern = "Job*";
+                Path.EnumFilesWithPattern(printJobDir, searchPattern, ref filesCreated);
+
+                int count = filesCreated.Count;
+                for (long i = 0; i < count; i++)
+                {
+                    long jobid = GetJobFileIndex(filesCreated.ElementAt((int)i).Substring(printJobDir.Length, 7));
+                    if (jobid > currentJobID)
+                        currentJobID = jobid;
+                }
+                PrintJobManager.Jobid = string.Format("{0:0000}", ++currentJobID);
+            }
+            else
+            {
+                PrintJobManager.Jobid = string.Format("{0:0000}", ++currentJobID);
+            }
+
+            log.Debug(string.Format("print Job Id is:'{0}'", PrintJobManager.Jobid));
+        }
+        public static int GetJobFileIndex(string fileName)
+        {
+            int index = 0;
+            if (fileName.Length < 7) return 0;
+            string fileIndex = fileName.Substring(3, 4);
+            try { index = int.Parse(fileIndex); } catch { }
+            return index;
+        }
+
+        public static void OpenJobFile(string jobDir, string jobFileExtension)
+        {
+            JobfileName = CreateJobFile(jobDir);
+        }
+
+        /// <summary>
+        /// Function for converting colour image to monochrome
+        /// </summary>
+        /// <param name="jobData">Source image in byte format</param>
+        /// <returns>Converted monochrome image in bitmap format</returns>
+        public static Bitmap colorToMonochromeConverter(byte[] jobData, string fileName)
+        {
+            Bitmap bmp = new Bitmap(new MemoryStream(jobData));
+            Bitmap gbmp = new Bitmap(bmp.Width, bmp.Height); //monochrome image
+                                                             // Create a graphics object to draw a monochrome image
+            Graphics g = Graphics.FromImage(gbmp);
+
+            // Create color matrix object 
+            ColorMatrix cm = new ColorMatrix(new float[][]
+                    {
+                 new float[] {.3f, .3f, .3f, 0, 0},
+                 new float[] {.59f, .59f, .59f, 0, 0},
+                 new float[] {.11f, .11f, .11f, 0, 0},
+                 new float[] {0, 0, 0, 1, 0},
+                 new float[] {0, 0, 0, 0, 1}
+                    });
+
+            // Create ImageAttributes object and set color matrix
+            ImageAttributes ia = new ImageAttributes();
+            ia.SetColorMatrix(cm);
+
+            // Draw monochrome JPEG blackandWhite image
+            g.DrawImage(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height),
+            0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, ia);
+
+            // Dispose the Graphics object
+            g.Dispose();
+
+            return gbmp;
+        }
+
+        public static bool WriteToFile(byte[] totalCopies, string fileExtnsn)
+        {
+            ILog log = new LogManager(MethodInfo.GetCurrentMethod());
+            string fname = JobfileName;
+            Bitmap bitmap = null;
+            try
+            {
+                if (!File.Exists(fname))
+                {
+                    Path.CreateDirectory(fname, true);
+                }
+
+                var data = RemoveChunkSizeFromData(fileExtnsn);
+
+                if (IsCompressedGzip == true)
+                {
+                    try
+                    {
+                        using (MemoryStream createdMemoryStream = new MemoryStream(data))
+                        {
+                            using (GZipStream gsDecompressnew = new GZipStream(createdMemoryStream, CompressionMode.Decompress))
+                            {
+                                using (MemoryStream msaNewOne = new MemoryStream())
+                                {
+                                    gsDecompressnew.CopyTo(msaNewOne);
+                                    data = msaNewOne.ToArray();
+                                }
+                            }
+                        }
+
+                        IsCompressedGzip = false;
+
+                    }
+                    catch (Exception ex)
+                    {
+                        IsCompressedGzip = false;
+                        log.Error(string.Format("GZip Decompression failed:'{0}'", ex.Message));
+                    }
+                }
+                if (jobExtension == fileExtnsn && IsmonoChrome == true)
+                {
+                    bitmap = colorToMonochromeConverter(data, fname);
+                }
+                int copies = 1;
+                if (totalCopies != null)
+                {
+                    Array.Reverse(totalCopies);
+                    copies = Convert.ToInteger(totalCopies);
+                }
+                if(totalCopies != null) {
+                    Array.Reverse(totalCopies);
+                }
+                if (copies > 1)
+                {
+                    for (int index = 1; index <= copies; index++)
+                    {
+                        if (bitmap != null)
+                        {
+                            string name = fname + "_Copy" + index.ToString() + fileExtnsn;
+                            bitmap.Save(name);
+                        }
+                        else
+                        {
+                            File.WriteAllBytes(fname + "_Copy" + index.ToString() + fileExtnsn, data);
+                        }
+                    }
+                }
+                else
+                {
+                    if (bitmap != null)
+                    {
+                        bitmap.Save(fname + fileExtnsn);
+                    }
+                    else
+                    {
+                        File.WriteAllBytes(fname + fileExtnsn, data);
+                    }
+                }
+                IsmonoChrome = false;
+                log.Debug("File saved successfully");
+                Dispose();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                log.Error(string.Format("Error in saving files:'{0}'", ex.Message));
+            }
+            return false;
+        }
+        public static byte[] RemoveChunkSizeFromData(string fileExtension)
+        {
+            byte[] data = null;
+            byte[] jpegHeaderMarker = new byte[] { 0xff, 0xd8, 0xff };
+            ILog log = new LogManager(MethodInfo.GetCurrentMethod());
+            try
+            {
+                var encoding = System.Text.Encoding.GetEncoding("iso-8859-1");
+                string pattern = "(\r\n(?<binaryText>[\\d+|[a-f]+|[A-F]+])\r\n)";
+                string strTemp = Regex.Replace(encoding.GetString(_printJobData), pattern, "");
+                
+                data = encoding.GetBytes(strTemp);
+                log.Debug("Replaced chunk size successfully");
+            }
+            catch (Exception ex)
+            {
+                log.Error(string.Format("Error in removing chunk size'{0}'", ex.Message));
+            }
+
+            try
+            {
+                int jpegHeaderIndex = Common.Common.SearchBytePattern(jpegHeaderMarker, data, 0);
+                if (jpegHeaderIndex > 0 && fileExtension == jobExtension)
+                {
+                    data = data.Skip(jpegHeaderIndex).ToArray();
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Warning(string.Format("Error in removing chunk'{0}'", ex.Message));
+            }
+            return data;
+        }
+        public static void SaveBuffer(byte[] printJobData)
+        {
+            try
+            {
+                _printJobData = Common.Common.CombineByteArrays(_printJobData, printJobData);
+            }
+            catch { }
+        }
+
+        public static void UpdateTimeAtComplete()
+        {
+            _timeAtCompleted = GetCurrentUpTime() - _printerUpTime;
+        }
+
+        public static void UpdateTimeAtCreation()
+        {
+            _timeAtCreation = GetCurrentUpTime() - _printerUpTime;
+            _timeAtProcessing = _timeAtCreation;
+        }
+
+        public static void UpdateTimeAtProcessing()
+        {
+            _timeAtProcessing = _timeAtCreation;
+        }
+
+        public static void UpdatePrinterUpTime()
+        {
+            _printerUpTime = GetCurrentUpTime();
+        }
+
+        public static int GetCurrentUpTime()
+        {
+            TimeSpan ts;
+            try
+            {
+                using (PerformanceCounter u = new PerformanceCounter("System", "System Up Time"))
+                {
+                    u.NextValue();   //Call this an extra time before reading its value
+                    ts = TimeSpan.FromSeconds(u.NextValue());
+                    return (int)ts.TotalSeconds;
+                }
+            }
+            catch
+            {
+                return 1; //never return 0
+            }
+        }
+
+        public static void Dispose()
+        {
+            _printJobData = new byte[0];
+            firstPatternFound = false;
+        }
+
+        
+
+        public static bool firstPatternFound = false;
+    }
+}

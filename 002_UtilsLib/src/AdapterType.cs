@@ -5,8 +5,14 @@ namespace UtilsLib
 	/// </summary>
 	public enum AdapterType
 	{
+		// Aliases stand before their members so that Enum.GetName keeps the original names.
+		Wired = 0,
 		Ethernet = 0,
+		WiFi = 1,
+		Wifi = 1,
 		WifiEmbedded = 1,
+		Others = 2,
+		None = 2,
 		Unknown = 2
 	}
 }

@@ -117,7 +117,7 @@ namespace UtilsLib
                 HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(protocolType.ToString().Trim().ToLower() + "://" + IPAddress + ":" + Port.ToString() + "/" + absoluteURI);
 
                 httpWebRequest.Method = requestType.ToString().Trim();
-                httpWebRequest.Host = IPAddress + ":" + Convert.ToString(Port);
+                httpWebRequest.Host = IPAddress + ":" + System.Convert.ToString(Port);
                 httpWebRequest.UserAgent = "WSDAPI";
 
                 // GET carries no body, and setting ContentLength or opening a request stream on a

@@ -34,7 +34,7 @@ namespace UtilsLib
                 // binding is removed first.
                 RemoveCertificateBindingForEndpoint(endpoint);
 
-                string filename = Path.Combine(Path.GetTempPath(), "cerCert.cer");
+                string filename = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cerCert.cer");
 
                 //Add the certificate to the machine Root and Personal stores.
                 AddCertToStore(cert);
@@ -78,19 +78,19 @@ namespace UtilsLib
         /// </summary>
         public static string GetFilePath()
         {
-            var dir = Path.GetFullPath(".");
+            var dir = System.IO.Path.GetFullPath(".");
             do
             {
-                var certsPath = Path.Combine(dir, "SSLLib");
+                var certsPath = System.IO.Path.Combine(dir, "SSLLib");
                 if (Directory.Exists(certsPath))
                 {
                     return certsPath;
                 }
 
                 // GetDirectoryName returns null at the root, which ends the loop.
-                dir = Path.GetDirectoryName(dir);
+                dir = System.IO.Path.GetDirectoryName(dir);
             } while (!String.IsNullOrEmpty(dir));
-            return Path.GetFullPath(@"SSLLib");
+            return System.IO.Path.GetFullPath(@"SSLLib");
         }
 
         public static void RemoveCertificateBindingForEndpoint(IPEndPoint endpoint)
@@ -228,7 +228,7 @@ namespace UtilsLib
         {
             // Written beside the extracted tool in the temp folder. Any earlier file is removed so
             // the tool writes a new one.
-            var saveLocation = Path.Combine(Path.GetDirectoryName(makeCertPath), "MyAdHocCert.cer");
+            var saveLocation = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(makeCertPath), "MyAdHocCert.cer");
             if (File.Exists(saveLocation))
             {
                 File.Delete(saveLocation);
@@ -247,7 +247,7 @@ namespace UtilsLib
          
             // The embedded makecert resource is written under this file name in temp, overwriting
             // any earlier copy.
-            var path = Path.Combine(Path.GetTempPath(), "certmgr.exe");
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "certmgr.exe");
             if (File.Exists(path))
             {
                 File.Delete(path);
@@ -258,7 +258,7 @@ namespace UtilsLib
 
         private static string CreateCertAuthority(string makeCertPath)
         {
-            var saveLocation = Path.Combine(Path.GetDirectoryName(makeCertPath), "MyCA.cer");
+            var saveLocation = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(makeCertPath), "MyCA.cer");
             if (File.Exists(saveLocation))
             {
                 File.Delete(saveLocation);

@@ -5,8 +5,10 @@ namespace UtilsLib
     /// </summary>
     public enum RecorderLogLevel
     {
-        Error,
-        Information,
+        OperationError = 0,
+        Error = 0,
+        Info = 1,
+        Information = 1,
         Debug
     }
 

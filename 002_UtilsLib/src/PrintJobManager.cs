@@ -123,6 +123,8 @@ namespace UtilsLib
             ApplicationPostScript,
             ImagePwgRaster,
             Unknown,
+            /// <summary>Format not detected: it is taken from document-format.</summary>
+            FORMAT_AUTO = Unknown,
         }
 
         public enum PrintJobStatus
@@ -132,6 +134,15 @@ namespace UtilsLib
             JobStatusEndDelimiterFound,
             JobStatusProcessing,
             JobStatusCanceled,
+            Ready = JobStatusReset,
+            Invalidjob = JobStatusReset,
+            Processing = JobStatusProcessing,
+            ReceivingPrintData = JobStatusProcessing,
+            MultiDocJob = JobStatusProcessing,
+            Waiting = JobStatusEndDelimiterFound,
+            ReceivingPrintCompleted = JobStatusEndDelimiterFound,
+            SingleDocJob = JobStatusEndDelimiterFound,
+            ValidJob = JobStatusStartDelimiterFound,
         }
 
         /// <summary>

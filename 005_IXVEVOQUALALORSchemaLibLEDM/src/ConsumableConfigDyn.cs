@@ -25,7 +25,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
         #endregion
 
         #region constructor
-        public ConsumableConfigDyn(VirtualDeviceLib.CJVirtualDevice cjvDevice)
+        public ConsumableConfigDyn(global::VirtualDeviceLib.CJVirtualDevice cjvDevice)
             : base(cjvDevice.DeviceInfo.DeviceDirectory + "\\DevMgmt\\ConsumableConfigDyn.xml")
         {
             this.CJvDevice = cjvDevice;

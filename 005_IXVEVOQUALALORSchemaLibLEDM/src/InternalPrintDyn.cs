@@ -13,7 +13,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
         #endregion
 
         #region constructor
-        public InternalPrintDyn(VirtualDeviceLib.CJVirtualDevice cjvDevice)
+        public InternalPrintDyn(global::VirtualDeviceLib.CJVirtualDevice cjvDevice)
             : base(cjvDevice.DeviceInfo.DeviceDirectory + "\\DevMgmt\\InternalPrintDyn.xml")
         {
             this.CJvDevice = cjvDevice;

@@ -13,7 +13,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
         #endregion
 
         #region constructor
-        public IoConfig(VirtualDeviceLib.CJVirtualDevice cjvDevice)
+        public IoConfig(global::VirtualDeviceLib.CJVirtualDevice cjvDevice)
             : base(cjvDevice.DeviceInfo.DeviceDirectory + "\\IoMgmt\\IoConfig.xml")
         {
             this.CJvDevice = cjvDevice;

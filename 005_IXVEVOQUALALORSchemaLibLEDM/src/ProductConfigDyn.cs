@@ -16,7 +16,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
         #endregion
 
         #region constructor
-        public ProductConfigDyn(VirtualDeviceLib.CJVirtualDevice cjvDevice)
+        public ProductConfigDyn(global::VirtualDeviceLib.CJVirtualDevice cjvDevice)
             : base(cjvDevice.DeviceInfo.DeviceDirectory + "\\DevMgmt\\ProductConfigDyn.xml")
         {
             this.CJvDevice = cjvDevice;

@@ -1,4 +1,5 @@
 using IXVEVO.QUALALOR.VirtualDeviceLib;
+using VirtualDeviceLib;
 using LogUtilLib;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ namespace VirtualDeviceLib
     /// Unknown is the value that makes a DeviceService invalid; keep it in step with the IsValid
     /// check.
     /// </summary>
-    public enum ServiceType { Print = 0, MassStorage = 1, HpRestScan = 2, HpTpsScan = 3, HpLedm = 4, HpFax = 5, Unknown = 6 }
+    public enum ServiceType { Print = 0, MassStorage = 1, HpRestScan = 2, HpTpsScan = 3, HpLedm = 4, Fax = 5, HpFax = 5, Unknown = 6 }
 
 
     /// <summary>

@@ -310,5 +310,16 @@ namespace UtilsLib.Common
 			return null;
 		}
 		#endregion
+
+		#region ASCII Values
+
+		/// <summary>
+		/// Control characters that mark the end of received data.
+		/// </summary>
+		public enum ASCIIValues : byte
+		{
+			ETX = 0x03
+		}
+		#endregion
 	}
 }

@@ -2,7 +2,11 @@ namespace UtilsLib.Enumerations
 {
     public enum EnumCJRecorderProtocolType
     {
-        HTTP,
+        /// <summary>
+        /// IPP is carried over HTTP (port 631, application/ipp), so its scheme is the HTTP one.
+        /// </summary>
+        IPP = 0,
+        HTTP = 0,
         HTTPS
     }
 
@@ -12,7 +16,8 @@ namespace UtilsLib.Enumerations
     public enum EnumCJWebRequestType
     {
         GET,
-        POST,
+        Post = 1,
+        POST = 1,
         PUT,
         DELETE
     }

@@ -51,7 +51,7 @@ namespace IPPLib
         {
             // ippport is not set on this path, so it stays 0 even though the server binds to 631.
             // The port checks in ProcessMessage then never match 631 or 632, and only the
-            // UNKNOWN_PROTOCOL_SUPPORT case refuses a request.
+            // NONE case refuses a request.
             this.SetDefaultValues(cjvDevice);
         }
 
@@ -151,7 +151,7 @@ namespace IPPLib
                 // and SetHeader takes its empty branch.
                 if ((ippport == 631 && printSupportedProtocol == Constants.PRINT_SUPPORTED_PROTOCOL.IPPS_SUPPORT)
                     || (ippport == 632 && printSupportedProtocol == Constants.PRINT_SUPPORTED_PROTOCOL.IPP_SUPPORT)
-                    || printSupportedProtocol == Constants.PRINT_SUPPORTED_PROTOCOL.UNKNOWN_PROTOCOL_SUPPORT)
+                    || printSupportedProtocol == Constants.PRINT_SUPPORTED_PROTOCOL.NONE)
                 {
                     responseData = null;
                     isUnicastEx = true;

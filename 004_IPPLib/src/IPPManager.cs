@@ -18,6 +18,7 @@ using UtilsLib;
 using UtilsLib.Common;
 using VirtualDeviceLib;
 using static UtilsLib.PrintJobManager;
+using TagOfAttributes = IPPLib.Enumerations.IppTagValue;
 
 namespace IPPLib
 {

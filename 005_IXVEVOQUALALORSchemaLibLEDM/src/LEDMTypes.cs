@@ -8,7 +8,10 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
         ERROR,
         NONE,
         WARNING,
-        INFORMATION
+        INFORMATION,
+        Error = ERROR,
+        Warning = WARNING,
+        Info = INFORMATION
     }
 
     public enum JobStatus

@@ -34,8 +34,10 @@ namespace IPPLib.Enumerations
         Novalue = 0x13,
         Notsettable = 0x15,
         Administratordefine = 0x17,
+        SignedInteger = 0x21,
         Integer = 0x21,
         Boolean = 0x22,
+        Enumirator = 0x23,
         Enum = 0x23,
         String = 0x30,
         Date = 0x31,
@@ -100,7 +102,8 @@ namespace IPPLib.Enumerations
     /// </summary>
     public enum ProcessMessageCode
     {
-        ProcessReset,
+        ProcessNoResponseRequired = 0,
+        ProcessReset = 0,
         ProcessSuccess,
         InvalidVersion,
         InvalidRequestId,

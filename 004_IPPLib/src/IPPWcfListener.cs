@@ -11,7 +11,7 @@ namespace IPPLib
     /// <summary>
     /// Ipp listner class 
     /// </summary>
-    public class IPPListener : IDisposable
+    public class IPPWcfListener : IDisposable
     {
         #region / Properties        
         /// <summary>
@@ -43,32 +43,32 @@ namespace IPPLib
 
         #region / Constructor         
         /// <summary>
-        /// Initializes a new instance of the <see cref="IPPListener"/> class.
+        /// Initializes a new instance of the <see cref="IPPWcfListener"/> class.
         /// </summary>
         /// <param name="cjvDevice">vdevice object</param>
-        public IPPListener(VirtualDeviceLib.CJVirtualDevice cjvDevice)
+        public IPPWcfListener(VirtualDeviceLib.CJVirtualDevice cjvDevice)
         {
             SetDefaultValues(cjvDevice);
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="IPPListener"/> class.
+        /// Initializes a new instance of the <see cref="IPPWcfListener"/> class.
         /// </summary>
         /// <param name="cjvDevice">VDevice object</param>
         /// <param name="port">Port to listen</param>
-        public IPPListener(VirtualDeviceLib.CJVirtualDevice cjvDevice, int port)
+        public IPPWcfListener(VirtualDeviceLib.CJVirtualDevice cjvDevice, int port)
         {
             SetDefaultValues(cjvDevice);
             this.IppPort = port;
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="IPPListener"/> class.
+        /// Initializes a new instance of the <see cref="IPPWcfListener"/> class.
         /// </summary>
         /// <param name="cjvDevice">VDevice object</param>
         /// <param name="port">Port to listen</param>
         /// <param name="sleepTime">Time of the sleep</param>
-        public IPPListener(VirtualDeviceLib.CJVirtualDevice cjvDevice, int port, int sleepTime)
+        public IPPWcfListener(VirtualDeviceLib.CJVirtualDevice cjvDevice, int port, int sleepTime)
         {
             SetDefaultValues(cjvDevice);
             this.IppPort = port;
@@ -87,16 +87,16 @@ namespace IPPLib
 
             if (this.CJVirtualDevice.NetworkInfo != null)
             {
-                this.IppServiceUrl = string.Format(@"http://{0}:{1}{2}", this.CJVirtualDevice.NetworkInfo.IpAddressToString, this.IppPort, IPPLib.Constants.Filename);
+                this.IppServiceUrl = string.Format(@"http://{0}:{1}{2}", this.CJVirtualDevice.NetworkInfo.IpAddressToString, this.IppPort, "/");
             }
             else
             {
-                this.IppServiceUrl = string.Format(@"http://{0}:{1}{2}", "127.0.0.1", this.IppPort, IPPLib.Constants.Filename);
+                this.IppServiceUrl = string.Format(@"http://{0}:{1}{2}", "127.0.0.1", this.IppPort, "/");
             }
 
             log.Debug("Trying to configure basic http listner...");
 
-            this.IppHost = new ServiceHost(typeof(IPPService), new Uri(this.IppServiceUrl));
+            this.IppHost = new ServiceHost(new IPPService(this.CJVirtualDevice), new Uri(this.IppServiceUrl));
             ServiceBehaviorAttribute serviceBehaviour = this.IppHost.Description.Behaviors.Find<ServiceBehaviorAttribute>();
             serviceBehaviour.IncludeExceptionDetailInFaults = true;
             serviceBehaviour.UseSynchronizationContext = false;
@@ -104,7 +104,7 @@ namespace IPPLib
             log.Debug("Configured.");
 
             this.IppHost.Description.Behaviors.Add(new ServiceDebugBehavior { IncludeExceptionDetailInFaults = true });
-            this.IppHost.AddServiceEndpoint(typeof(IIPPService), new WebHttpBinding(WebHttpSecurityMode.None), string.Empty);
+            this.IppHost.AddServiceEndpoint(typeof(IIPPService), new WebHttpBinding(WebHttpSecurityMode.None) { ContentTypeMapper = new UtilsLib.Framework.CustomWebContentTypeMapper() }, string.Empty).Behaviors.Add(new WebHttpBehavior());
             this.IppHost.UnknownMessageReceived += this.UnknownMessageReceived;
 
             this.IppHost.Description.Behaviors.Find<ServiceThrottlingBehavior>().MaxConcurrentSessions = int.MaxValue;

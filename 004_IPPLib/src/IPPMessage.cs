@@ -625,7 +625,7 @@ namespace IPPLib
                                         // characters of the MAC address in brackets. A value with
                                         // no '[' makes Substring throw; the catch logs it and
                                         // skips the rest of this attribute.
-                                        string newPrinterName = strCurrentName.Substring(0, openBracketposition) + " [" + macAddress.Substring(macAddress.Length - 6) + "]";
+                                        string newPrinterName = strCurrentName.Substring(0, openBracketposition).TrimEnd() + " [" + macAddress.Substring(macAddress.Length - 6) + "]";
                                         Attribute.Value = Common.Convert.ToByteArray(newPrinterName);
                                         Attribute.SizeOfValue = Common.Convert.ToByteArray(newPrinterName.Length);
                                     }

@@ -138,6 +138,7 @@ namespace IPPLib
                     lock (_ippMessageProcessingLock)
                     {
                         IPPMessage responseMessage = null;
+                        this.requestMessage.CJDeviceName = this.CJVirtualDevice.DeviceInfo.DeviceName;
                         ProcessMessageCode status = this.requestMessage.Create(recievedData, uniqueConnectionId);
                         if (status == ProcessMessageCode.ProcessSuccess)
                         {

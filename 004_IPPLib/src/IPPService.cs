@@ -49,9 +49,7 @@ namespace IPPLib
             byte[] replyData = new byte[0];
             try
             {
-                XmlDictionaryReader reader = request.GetReaderAtBodyContents();
-                reader.ReadStartElement("Binary");
-                byte[] requestData = reader.ReadContentAsBase64();
+                byte[] requestData = ReadRawBody(request);
 
                 requestMessage.CJDeviceName = this.CJVirtualDevice.DeviceInfo.DeviceName;
                 ProcessMessageCode processMessageStatus = requestMessage.Create(requestData);
@@ -74,7 +72,65 @@ namespace IPPLib
             {
                 log.Error($"IPP Message processing Exception : '{ex.Message}'");
             }
-            return WebOperationContext.Current.CreateStreamResponse(new MemoryStream(replyData), "application/ipp");
+            Message reply = CreateRawReply(replyData);
+            var httpResponse = new HttpResponseMessageProperty();
+            httpResponse.Headers[System.Net.HttpResponseHeader.ContentType] = "application/ipp";
+            reply.Properties.Add(HttpResponseMessageProperty.Name, httpResponse);
+            return reply;
+        }
+
+        #endregion
+
+        #region Raw bodies
+
+        /// <summary>
+        /// Mono's web encoder carries a raw body as its own stream-backed message type; elsewhere the
+        /// body is a Binary element holding base64.
+        /// </summary>
+        private static readonly Type monoRawMessage = typeof(WebOperationContext).Assembly.GetType("System.ServiceModel.Dispatcher.WebMessageFormatter+RawMessage");
+
+        private static byte[] ReadRawBody(Message request)
+        {
+            if (request.GetType() == monoRawMessage)
+            {
+                using (var body = new MemoryStream())
+                {
+                    ((Stream)monoRawMessage.GetProperty("Stream").GetValue(request)).CopyTo(body);
+                    return body.ToArray();
+                }
+            }
+            XmlDictionaryReader reader = request.GetReaderAtBodyContents();
+            reader.ReadStartElement("Binary");
+            return reader.ReadContentAsBase64();
+        }
+
+        private static Message CreateRawReply(byte[] replyData)
+        {
+            Message reply = monoRawMessage != null
+                ? (Message)Activator.CreateInstance(monoRawMessage, new MemoryStream(replyData))
+                : Message.CreateMessage(MessageVersion.None, null, new RawBodyWriter(replyData));
+            reply.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Raw));
+            return reply;
+        }
+
+        /// <summary>
+        /// Writes the reply bytes as the raw body of a web message.
+        /// </summary>
+        private class RawBodyWriter : BodyWriter
+        {
+            private readonly byte[] data;
+
+            public RawBodyWriter(byte[] data) : base(true)
+            {
+                this.data = data;
+            }
+
+            protected override void OnWriteBodyContents(XmlDictionaryWriter writer)
+            {
+                writer.WriteStartElement("Binary");
+                writer.WriteBase64(data, 0, data.Length);
+                writer.WriteEndElement();
+            }
         }
 
         #endregion

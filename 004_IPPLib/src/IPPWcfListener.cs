@@ -103,7 +103,9 @@ namespace IPPLib
 
             log.Debug("Configured.");
 
-            this.IppHost.Description.Behaviors.Add(new ServiceDebugBehavior { IncludeExceptionDetailInFaults = true });
+            // The host already holds a ServiceDebugBehavior and no ServiceThrottlingBehavior.
+            this.IppHost.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
+            this.IppHost.Description.Behaviors.Add(new ServiceThrottlingBehavior());
             this.IppHost.AddServiceEndpoint(typeof(IIPPService), new WebHttpBinding(WebHttpSecurityMode.None) { ContentTypeMapper = new UtilsLib.Framework.CustomWebContentTypeMapper() }, string.Empty).Behaviors.Add(new WebHttpBehavior());
             this.IppHost.UnknownMessageReceived += this.UnknownMessageReceived;
 

@@ -20,11 +20,18 @@ namespace POTGSvc
     public static class Program
     {
         /// <summary>
-        /// POTGSvc.exe [vdfFolder] [port]
+        /// POTGSvc.exe [vdfFolder] [port], or POTGSvc.exe installPOGQueue packageFamilyName appUserModelId
         /// </summary>
         public static int Main(string[] args)
         {
             ILog log = new LogManager(MethodBase.GetCurrentMethod());
+
+            if (args.Length > 0 && args[0] == "installPOGQueue")
+            {
+                // The caller leaves out values it does not have, so either name may be missing.
+                var installer = new IXVEVO.PSA.SmartPrintingInstaller.SmartPrintingInstaller { AddResult = Console.WriteLine };
+                return installer.Install(args.ElementAtOrDefault(1), args.ElementAtOrDefault(2)) ? 0 : 1;
+            }
 
             string vdfFolder = string.Empty;
             UtilsLib.Path.GetVdfFolder(ref vdfFolder);
@@ -56,14 +63,19 @@ namespace POTGSvc
 
             using (var stopped = new ManualResetEvent(false))
             using (var ippServer = new IPPServer(device, port))
+            using (var ippsServer = IPPListener.printSupportedProtocol == IPPLib.Constants.PRINT_SUPPORTED_PROTOCOL.BOTH
+                || IPPListener.printSupportedProtocol == IPPLib.Constants.PRINT_SUPPORTED_PROTOCOL.IPPS_SUPPORT ? new IPPSServer(device) : null)
             {
                 Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
                 ippServer.Start();
-                Console.WriteLine($"{deviceInfo.DeviceName} listening on ipp://127.0.0.1:{port}/ipp/print (Ctrl+C stops).");
+                ippsServer?.Start();
+                Console.WriteLine($"{deviceInfo.DeviceName} listening on ipp://127.0.0.1:{port}/ipp/print"
+                    + (ippsServer != null ? $" and ipps://127.0.0.1:{IPPLib.Constants.IppsPort}/ipp/print" : "") + " (Ctrl+C stops).");
                 log.Information($"{deviceInfo.DeviceName} listening on port {port}.");
 
                 stopped.WaitOne();
                 ippServer.Stop();
+                ippsServer?.Stop();
                 Console.WriteLine("Stopped.");
             }
             return 0;

@@ -205,7 +205,7 @@ namespace IXVEVO.PSA.Win32AdapterServer
             return pipeSecurity;
         }
 
-        private async Task<string> HandleClientRequestAsync(string request)
+        internal async Task<string> HandleClientRequestAsync(string request)
         {
             string response = string.Empty;
             try

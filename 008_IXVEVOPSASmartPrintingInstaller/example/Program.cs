@@ -6,14 +6,16 @@ using IXVEVO.PSA.SmartPrintingInstaller.Utils;
 /// <summary>
 /// Example: lists the installed apps the installer serves, installs the smart printing queue for
 /// the first of them, removes that queue by name, installs it again by family name and AUMID, and
-/// uninstalls it; every AddResult line is printed.
+/// uninstalls it; every AddResult line is printed. The queue is added for the IPP printer at
+/// 127.0.0.1 and named after it, so POTGSvc must be running there (port 631, or the port that
+/// WINDOWS_STANDIN_IPP_PORT names).
 /// </summary>
 internal static class Program
 {
     /// <summary>
-    /// The name the queue at 127.0.0.1 gets; Windows takes it from the printer there.
+    /// The printer-name POTGSvc reports; Windows names the queue after it.
     /// </summary>
-    private const string QueueName = "127.0.0.1";
+    private const string QueueName = "IXVEVO Smart Printing";
 
     private static void Main()
     {

@@ -2,11 +2,17 @@
 // Framework under Mono. It has only the members the installer calls, and it carries out three
 // cmdlets on the stand-in Windows state (WindowsState.cs): Get-AppxPackage,
 // Get-AppxPackageManifest -package <package full name> and Add-Printer -IppURL <address>.
+// Add-Printer asks the IPP printer at the address for its printer-name (Get-Printer-Attributes
+// over HTTP to ipp://<address>:<port>/ipp/print) and names the queue after it, as Windows does.
+// The port is the IPP default 631 unless the environment variable WINDOWS_STANDIN_IPP_PORT
+// names another.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
 using System.Xml;
 using StandIn;
 
@@ -112,7 +118,8 @@ namespace System.Management.Automation
         }
 
         /// <summary>
-        /// Adds an IPP queue for the address, named after the address.
+        /// Adds an IPP queue for the address, named after the printer-name that the printer there
+        /// reports. When no printer answers, no queue is added.
         /// </summary>
         private void AddPrinter()
         {
@@ -122,13 +129,66 @@ namespace System.Management.Automation
                 Streams.Error.Add("Add-Printer: no IppURL given.");
                 return;
             }
-            if (WindowsState.ReadLines(WindowsState.PrintersFile).Any(q => string.Equals(q.Split('\t')[0], address, StringComparison.OrdinalIgnoreCase)))
+            string uri = "ipp://" + address + ":" + (Environment.GetEnvironmentVariable("WINDOWS_STANDIN_IPP_PORT") ?? "631") + "/ipp/print";
+            string name = PrinterName(uri);
+            if (string.IsNullOrEmpty(name))
             {
-                Streams.Error.Add("Add-Printer: a printer named '" + address + "' already exists.");
+                Streams.Error.Add("Add-Printer: the printer at " + uri + " reports no printer-name.");
                 return;
             }
-            File.AppendAllText(WindowsState.PrintersFile, address + "\t" + address + Environment.NewLine);
-            Streams.Information.Add("Added printer '" + address + "' for IPP address " + address + ".");
+            if (WindowsState.ReadLines(WindowsState.PrintersFile).Any(q => string.Equals(q.Split('\t')[0], name, StringComparison.OrdinalIgnoreCase)))
+            {
+                Streams.Error.Add("Add-Printer: a printer named '" + name + "' already exists.");
+                return;
+            }
+            File.AppendAllText(WindowsState.PrintersFile, name + "\t" + address + Environment.NewLine);
+            Streams.Information.Add("Added printer '" + name + "' for IPP address " + address + ".");
+        }
+
+        /// <summary>
+        /// Sends Get-Printer-Attributes for printer-name to the printer and returns the name from
+        /// its reply, or null. A printer that does not answer throws.
+        /// </summary>
+        private static string PrinterName(string uri)
+        {
+            var request = new List<byte> { 1, 1, 0, 0x0B, 0, 0, 0, 1, 0x01 };
+            AddAttribute(request, 0x47, "attributes-charset", "utf-8");
+            AddAttribute(request, 0x48, "attributes-natural-language", "en");
+            AddAttribute(request, 0x45, "printer-uri", uri);
+            AddAttribute(request, 0x44, "requested-attributes", "printer-name");
+            request.Add(0x03);
+
+            byte[] reply;
+            using (var client = new WebClient { Proxy = null })
+            {
+                // UploadData posts the request with its Content-Length.
+                client.Headers[HttpRequestHeader.ContentType] = "application/ipp";
+                reply = client.UploadData("http" + uri.Substring(3), request.ToArray());
+            }
+
+            // After version, status and request id: group tags, and attributes as tag, name, value.
+            for (int i = 8; i < reply.Length && reply[i] != 0x03;)
+            {
+                byte tag = reply[i++];
+                if (tag < 0x10) continue;
+                int nameLength = reply[i] << 8 | reply[i + 1];
+                string name = Encoding.UTF8.GetString(reply, i + 2, nameLength);
+                i += 2 + nameLength;
+                int valueLength = reply[i] << 8 | reply[i + 1];
+                if (name == "printer-name" && (tag == 0x41 || tag == 0x42)) return Encoding.UTF8.GetString(reply, i + 2, valueLength);
+                i += 2 + valueLength;
+            }
+            return null;
+        }
+
+        private static void AddAttribute(List<byte> request, byte tag, string name, string value)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(value);
+            request.Add(tag);
+            request.AddRange(new[] { (byte)(name.Length >> 8), (byte)name.Length });
+            request.AddRange(Encoding.ASCII.GetBytes(name));
+            request.AddRange(new[] { (byte)(bytes.Length >> 8), (byte)bytes.Length });
+            request.AddRange(bytes);
         }
     }
 

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
+using System.Threading;
 using IXVEVO.PSA.SmartPrintingInstaller.Utils;
 using Microsoft.Win32;
 using Xunit;
@@ -8,10 +11,44 @@ using Xunit;
 namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
 {
     /// <summary>
+    /// POTGSvc started from this output folder on port 18641: the IPP printer that Add-Printer
+    /// names the queue after.
+    /// </summary>
+    public sealed class ServiceFixture : IDisposable
+    {
+        public const string Port = "18641";
+        private readonly Process service;
+
+        public ServiceFixture()
+        {
+            var start = new ProcessStartInfo("mono", "POTGSvc.exe vdf " + Port) { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            service = Process.Start(start);
+            for (int tries = 0; ; tries++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", int.Parse(Port))) break;
+                }
+                catch (SocketException) when (tries < 150)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            service.Kill();
+            service.WaitForExit();
+        }
+    }
+
+    /// <summary>
     /// Runs the installer in a temporary working directory that also holds the stand-in Windows
     /// state; the tool stand-ins beside this assembly are found through PATH.
     /// </summary>
-    public class SmartPrintingInstallerTests : IDisposable
+    public class SmartPrintingInstallerTests : IDisposable, IClassFixture<ServiceFixture>
     {
         private static readonly string Tools = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string path = Environment.GetEnvironmentVariable("PATH");
@@ -34,6 +71,7 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
             Environment.CurrentDirectory = dir;
             Environment.SetEnvironmentVariable("WINDOWS_STANDIN_STATE", dir);
             Environment.SetEnvironmentVariable("PATH", Tools + Path.PathSeparator + path);
+            Environment.SetEnvironmentVariable("WINDOWS_STANDIN_IPP_PORT", ServiceFixture.Port);
             installer = new SmartPrintingInstaller { AddResult = lines.Add };
         }
 
@@ -79,14 +117,21 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
         }
 
         [Fact]
-        public void InstallSelectedCopiesServiceAndSetsUpQueueExemptionAndAssociation()
+        public void InstallSelectedThenUninstallSelectedRemovesWhatItSetUp()
         {
-            installer.Install(new InstalledPSAInfo { FamilyName = "F_pub", Aumid = "F_pub!App" });
+            var selected = new InstalledPSAInfo { FamilyName = "F_pub", Aumid = "F_pub!App" };
+            installer.Install(selected);
 
+            // The queue is named after the printer-name the service reports.
             Assert.True(File.Exists(Path.Combine(dir, "IXVEVO PSA", "POTGSvc.exe")));
-            Assert.Equal("127.0.0.1\t127.0.0.1", State("Printers.txt"));
+            Assert.Equal("IXVEVO Smart Printing\t127.0.0.1", State("Printers.txt"));
             Assert.Equal("F_pub", State("LoopbackExempt.txt"));
             Assert.Equal("F_pub!App", Association);
+
+            installer.Uninstall(selected);
+
+            Assert.False(Directory.Exists(Path.Combine(dir, "IXVEVO PSA")));
+            Assert.Equal("", State("Printers.txt"));
         }
 
         [Fact]
@@ -94,7 +139,7 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
         {
             installer.Install(null);
 
-            Assert.Equal("127.0.0.1\t127.0.0.1", State("Printers.txt"));
+            Assert.Equal("IXVEVO Smart Printing\t127.0.0.1", State("Printers.txt"));
             Assert.Equal("", State("LoopbackExempt.txt"));
             Assert.Contains("Selected PSA is null so we skipped NetIsolation and App Association", lines);
         }
@@ -104,7 +149,7 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
         {
             Assert.True(installer.Install("G_pub", "G_pub!App"));
 
-            Assert.Equal("127.0.0.1\t127.0.0.1", State("Printers.txt"));
+            Assert.Equal("IXVEVO Smart Printing\t127.0.0.1", State("Printers.txt"));
             Assert.Equal("G_pub", State("LoopbackExempt.txt"));
             Assert.Equal("G_pub!App", Association);
         }
@@ -112,26 +157,15 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
         [Fact]
         public void FailedStepsAreReportedAndLaterStepsStillRun()
         {
-            SetState("Printers.txt", "127.0.0.1\t127.0.0.1\n");
+            Environment.SetEnvironmentVariable("WINDOWS_STANDIN_IPP_PORT", "18640");
             Environment.SetEnvironmentVariable("PATH", path);
 
-            // The queue already exists and CheckNetIsolation.exe is missing; only the queue step decides the result.
+            // No printer answers on 18640 and CheckNetIsolation.exe is missing; only the queue step decides the result.
             Assert.False(installer.Install("H_pub", "H_pub!App"));
-            Assert.Contains(lines, l => l.Contains("already exists"));
+            Assert.Contains(lines, l => l.StartsWith("Add-Printer:"));
+            Assert.Equal("", State("Printers.txt"));
             Assert.Contains(lines, l => l.StartsWith("Exception at RunCommand"));
             Assert.Equal("H_pub!App", Association);
-        }
-
-        [Fact]
-        public void UninstallSelectedRemovesServiceFolderAndSmartPrintingQueue()
-        {
-            Directory.CreateDirectory(Path.Combine(dir, "IXVEVO PSA"));
-            SetState("Printers.txt", "IXVEVO Smart Printing\t127.0.0.1\nOther\t127.0.0.1\n");
-
-            installer.Uninstall(new InstalledPSAInfo());
-
-            Assert.False(Directory.Exists(Path.Combine(dir, "IXVEVO PSA")));
-            Assert.Equal("Other\t127.0.0.1", State("Printers.txt"));
         }
 
         [Fact]

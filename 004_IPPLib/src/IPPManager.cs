@@ -455,9 +455,10 @@ namespace IPPLib
 
             IPPPrintJob ippJob = new IPPPrintJob();
             byte[] jobstate = null;
-            // Must run before the URI is built, because the URI below reads PrintJobManager.Jobid
-            // as set by this call.
-            PrintJobManager.GetJobID((ippJob.DeviceName));
+            // Must run before the URI is built, because the URI below reads PrintJobManager.Jobid.
+            // An id already taken (reserved by Create-Job or Print-URI, or the one the job's file
+            // was saved under) is kept; otherwise this call takes the next free one.
+            if (PrintJobManager.Jobid == null) PrintJobManager.GetJobID((ippJob.DeviceName));
             ippJob.JobUri = string.Format("ipp://{0}/ipp/print/job-{1}", CJDevice.NetworkInfo.IpAddress, PrintJobManager.Jobid);
 
             if (PrintJobManager.Jobid != null)
@@ -528,10 +529,15 @@ namespace IPPLib
             // attributes added next.
             IPPMessage.AttributeGroupTag = new byte[] { 0x02 };
 
-            // With no job id the reply reports completed-successfully. With an id it reports
-            // processing and keeps the stored reason.
-            byte[] _jobstate = ippJob.JobId == null ? Constants.PrintJobState.Completed : Constants.PrintJobState.Processing;
-            string _jobstatereason = ippJob.JobId == null ? Constants.PrintJobStateReason.CompletedSuccessfully : ippJob.JOBStateReason;
+            // The reply describes this job: its id and uri are set here from the id its file was
+            // saved under (or Create-Job or Print-URI reserved), which is then freed for the next
+            // job; a Print-URI document saved before this reply has freed it already and the id
+            // stored by PrintUri stays. A job whose document is saved reports
+            // completed-successfully; an open one reports processing and keeps the stored reason.
+            if (PrintJobManager.Jobid != null) SetJobAttributes();
+            PrintJobManager.Jobid = null;
+            byte[] _jobstate = ippJob.JOBState;
+            string _jobstatereason = _jobstate == Constants.PrintJobState.Completed ? Constants.PrintJobStateReason.CompletedSuccessfully : ippJob.JOBStateReason;
 
             ippJob.IsStartJobAttributeFound = false;
 
@@ -607,6 +613,8 @@ namespace IPPLib
 
             IPPMessage response = new IPPMessage(versionNumber, requestId, ActionType.Response);
             IPPMessage.AttributeGroupTag = new byte[] { 0x02 };
+            // Reserves the job's id: Send-Document saves the document under it.
+            SetJobAttributes();
 
             response = AddDefaultJobAttributes(response);
 
@@ -630,7 +638,6 @@ namespace IPPLib
         /// <returns></returns>
        public IPPMessage ValidateJob(byte[] versionNumber, byte[] requestId)
         {
-            SetJobAttributes();
             ILog log = new LogManager(MethodInfo.GetCurrentMethod());
             log.Debug(string.Format("Creating response for the operation:'{0}'", OperationId.ValidateJob));
             IPPMessage response = new IPPMessage(versionNumber, requestId, ActionType.Response);
@@ -808,9 +815,9 @@ namespace IPPLib
 
             IPPPrintJob ippJob = new IPPPrintJob();
             IPPMessage response = new IPPMessage(versionNumber, requestId, ActionType.Response);
-            // A status can't equal both values, so this test is always true. The not-possible
-            // error is therefore returned whenever the job was not already marked canceled.
-            if ((PrintJobManager.Jobstatus != PrintJobStatus.SingleDocJob) || (PrintJobManager.Jobstatus != PrintJobStatus.MultiDocJob))
+            // With no job open (neither a single- nor a multi-document job), the not-possible
+            // error is returned unless the job was already marked canceled.
+            if ((PrintJobManager.Jobstatus != PrintJobStatus.SingleDocJob) && (PrintJobManager.Jobstatus != PrintJobStatus.MultiDocJob))
             {
                 if (!ippJob.IsJobCanceled)
                     response = new IPPMessage(versionNumber, requestId, Constants.ErrorCodes.ClientErrorNotPossible, ActionType.Response, ProcessMessageCode.NotPossible);
@@ -929,6 +936,8 @@ namespace IPPLib
                 }
                 if (PrintJobManager.Jobstatus == PrintJobStatus.Invalidjob)
                 {
+                    // Reserves the job's id before the download saves the document under it.
+                    SetJobAttributes();
                     ippJob.DocumentFormat = (System.IO.Path.GetExtension(referenceStr).Trim() ?? ".unknown");
                     if (!ippJob.DownloadRemoteUriData(referenceStr, this.CJDevice.DeviceInfo.DeviceName))
                     {

@@ -133,7 +133,7 @@ namespace IPPLib
 
                 bFoundStartJobTag = false;
 
-                PrintJobManager.Jobid = null;
+                // PrintJobManager.Jobid is kept: the job's reply reads it and then frees it.
 
 
                 log.Debug("IPP print job processed successfully");
@@ -209,6 +209,7 @@ namespace IPPLib
                     PrintJobManager.GetPrintDocumentFormat(printJob.DocumentFormat);
                     PrintJobUtils.SaveBuffer(arg.Result);
                     PrintJobManager.SaveJobFile(printJob.NoOfCopies, name, printJob.DocumentFormat);
+                    PrintJobManager.Jobid = null;
                     PrintJobManager.Jobstatus = PrintJobManager.PrintJobStatus.Ready;
                 }
 

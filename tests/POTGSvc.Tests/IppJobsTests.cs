@@ -7,13 +7,21 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using IPPLib;
 using Xunit;
 
 namespace POTGSvc.Tests
 {
     /// <summary>
+    /// Tests that start POTGSvc bind the fixed ports 631 and 443, so they run alone.
+    /// </summary>
+    [CollectionDefinition("POTGSvc fixed ports", DisableParallelization = true)]
+    public class FixedPortsCollection
+    {
+    }
+
+    /// <summary>
     /// The IPP jobs, each through POTGSvc.exe started as the README starts it and stopped with Ctrl+C.
-    /// Every start also opens the IPPS port, so these run in the collection of the fixed ports.
     /// </summary>
     [Collection("POTGSvc fixed ports")]
     public class IppJobsTests : IDisposable
@@ -197,6 +205,51 @@ namespace POTGSvc.Tests
         }
 
         [Fact]
+        public void J10_Ipps_AnswersTwoRequestsOnTheTlsServer()
+        {
+            RunService("vdf", 47642, port =>
+            {
+                for (int tries = 0; !Accepts(IPPLib.Constants.IppsPort) && tries < 150; tries++)
+                {
+                    Thread.Sleep(200);
+                }
+                Reply attributes = Ipp("https://127.0.0.1:443/ipp/print", Request(0x0B, null, 0x44, "requested-attributes", "printer-make-and-model"));
+                Assert.Equal(0, attributes.Status);
+                Assert.True(attributes.Values.ContainsKey("printer-make-and-model"));
+                Reply printed = Ipp("https://127.0.0.1:443/ipp/print", Request(0x02, Pdf, 0x49, "document-format", "application/pdf"));
+                Assert.Equal(0, printed.Status);
+                AssertSaved(printed.Int("job-id"), ".pdf", Pdf);
+            });
+        }
+
+        [Fact]
+        public void J13_Recorder_RecordsTheServiceAndASecondDeviceAnswersTheSame()
+        {
+            byte[] request = Request(0x0B, null, 0x44, "requested-attributes", "all");
+            string second = CopySample();
+            byte[] first = null;
+            RunService("vdf", IPPLib.Constants.IppPort, port =>
+            {
+                var recorder = new IPPRecorder("127.0.0.1");
+                string error;
+                Assert.True(recorder.Record(Path.Combine(second, "devices"), out error), error);
+                Assert.True(recorder.ValidateRecordedIPPMessage(File.ReadAllBytes(Path.Combine(second, "devices", "IPP", "IPPMessage.bin"))));
+                first = Ipp(port, request).Bytes;
+            });
+            RunService(second, 47643, port => Assert.Equal(first, Ipp(port, request).Bytes));
+        }
+
+        [Fact]
+        public void J13_Recorder_WithNothingListening_ReturnsFalseWithItsMessage()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "recorded" + Guid.NewGuid().ToString("N"));
+            leftovers.Add(folder);
+            string error;
+            Assert.False(new IPPRecorder("127.0.0.1").Record(folder, out error));
+            Assert.Equal("IPP protocol not supported.", error);
+        }
+
+        [Fact]
         public void J15_TheLogReceivesTheServiceLines()
         {
             string log = RunService("vdf", 47641, port => Ipp(port, Request(0x0B, null, 0x44, "requested-attributes", "printer-state")));
@@ -322,7 +375,14 @@ namespace POTGSvc.Tests
 
         private static Reply Ipp(int port, byte[] request)
         {
-            var http = (HttpWebRequest)WebRequest.Create($"http://127.0.0.1:{port}/ipp/print");
+            return Ipp($"http://127.0.0.1:{port}/ipp/print", request);
+        }
+
+        private static Reply Ipp(string url, byte[] request)
+        {
+            var http = (HttpWebRequest)WebRequest.Create(url);
+            // The shipped certificate of the IPPS server is a self-signed test certificate.
+            http.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
             http.Method = "POST";
             http.ContentType = "application/ipp";
             http.KeepAlive = false;

@@ -155,6 +155,23 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
         }
 
         [Fact]
+        public void ServiceInstallPOGQueueInstallsByFamilyNameAndAumid()
+        {
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Tools, "POTGSvc.exe") + "\" installPOGQueue K_pub K_pub!App") { UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process service = Process.Start(start))
+            {
+                string output = service.StandardOutput.ReadToEnd();
+                service.WaitForExit();
+
+                Assert.Equal(0, service.ExitCode);
+                Assert.Contains("Association PSA and SmartPrintingQueue: Success", output);
+            }
+            Assert.Equal("IXVEVO Smart Printing\t127.0.0.1", State("Printers.txt"));
+            Assert.Equal("K_pub", State("LoopbackExempt.txt"));
+        }
+
+        [Fact]
         public void FailedStepsAreReportedAndLaterStepsStillRun()
         {
             Environment.SetEnvironmentVariable("WINDOWS_STANDIN_IPP_PORT", "18640");

@@ -226,10 +226,12 @@ namespace POTGSvc.Tests
         public void J13_Recorder_RecordsTheServiceAndASecondDeviceAnswersTheSame()
         {
             byte[] request = Request(0x0B, null, 0x44, "requested-attributes", "all");
-            string second = CopySample();
+            string second = null;
             byte[] first = null;
             RunService("vdf", IPPLib.Constants.IppPort, port =>
             {
+                // Copied once the running device has written its UUID, so that both devices share it.
+                second = CopySample();
                 var recorder = new IPPRecorder("127.0.0.1");
                 string error;
                 Assert.True(recorder.Record(Path.Combine(second, "devices"), out error), error);

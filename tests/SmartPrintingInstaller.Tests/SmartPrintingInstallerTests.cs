@@ -164,7 +164,7 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
                 string output = service.StandardOutput.ReadToEnd();
                 service.WaitForExit();
 
-                Assert.Equal(0, service.ExitCode);
+                Assert.True(service.ExitCode == 0, output);
                 Assert.Contains("Association PSA and SmartPrintingQueue: Success", output);
             }
             Assert.Equal("IXVEVO Smart Printing\t127.0.0.1", State("Printers.txt"));

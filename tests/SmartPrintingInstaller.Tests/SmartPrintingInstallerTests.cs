@@ -159,6 +159,8 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
         {
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Tools, "POTGSvc.exe") + "\" installPOGQueue K_pub K_pub!App") { UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // A registry of its own, apart from this process's.
+            start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(dir, "registry");
             using (Process service = Process.Start(start))
             {
                 string output = service.StandardOutput.ReadToEnd();

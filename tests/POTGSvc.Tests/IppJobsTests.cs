@@ -276,12 +276,13 @@ namespace POTGSvc.Tests
         /// <summary>
         /// Runs POTGSvc.exe in its output folder on a terminal (under Mono, Ctrl+C reaches the
         /// program only there), lets talk use its port, stops it with Ctrl+C and returns its log.
+        /// exec leaves no shell between script and mono to die of the Ctrl+C itself.
         /// </summary>
         private string RunService(string vdf, int port, Action<int> talk)
         {
             string temp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "potgsvc" + Guid.NewGuid().ToString("N"))).FullName;
             leftovers.Add(temp);
-            var start = new ProcessStartInfo("script", $"-qefc \"mono POTGSvc.exe {vdf} {port}\" /dev/null")
+            var start = new ProcessStartInfo("script", $"-qefc \"exec mono POTGSvc.exe {vdf} {port}\" /dev/null")
             {
                 WorkingDirectory = OutputFolder,
                 UseShellExecute = false,

@@ -12,28 +12,6 @@ namespace IXVEVO.PSA.Win32AdapterServer.Models
         protected override string SourceServiceFolder { get { return $@"DesktopExtension\RpcServerSvc\PTUpdate"; } }
 
         /// <summary>
-        /// Only starts an existing service and never installs it, so it returns false if the
-        /// service is absent.
-        /// </summary>
-        internal override bool EnsureServiceIsRunning()
-        {
-            try
-            {
-                bool bRet = ServiceExists(ServiceName);
-                if (bRet)
-                {
-                    bRet = StartServiceIfNotRunning();
-                }
-
-                return bRet;
-            }
-            catch (System.Exception)
-            {
-                return false;
-            }
-        }
-
-        /// <summary>
         /// Runs the installed executable with the update argument in the caller's session, so the
         /// update applies to the current user; true only means the process ran and exited.
         /// </summary>

@@ -38,7 +38,27 @@ namespace IXVEVO.PSA.Win32AdapterServer.Models
             }
         }
 
-        internal abstract bool EnsureServiceIsRunning();
+        /// <summary>
+        /// Only starts an existing service and never installs it, so it returns false if the
+        /// service is absent.
+        /// </summary>
+        internal bool EnsureServiceIsRunning()
+        {
+            try
+            {
+                bool bRet = ServiceExists(ServiceName);
+                if (bRet)
+                {
+                    bRet = StartServiceIfNotRunning();
+                }
+
+                return bRet;
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
+        }
 
         internal void UninstallService()
         {

@@ -13,28 +13,6 @@ namespace IXVEVO.PSA.Win32AdapterServer.Models
         protected override string ServiceName { get { return "HPPSASmartPrinting"; } }
         protected override string SourceServiceFolder { get { return $@"DesktopExtension\RpcServerSvc\IPPServer"; } }
 
-        /// <summary>
-        /// Only starts an existing service and never installs it, so it returns false if the
-        /// service is absent.
-        /// </summary>
-        internal override bool EnsureServiceIsRunning()
-        {
-            try
-            {
-                bool bRet = ServiceExists(ServiceName);
-                if (bRet)
-                {
-                    bRet = StartServiceIfNotRunning();
-                }
-
-                return bRet;
-            }
-            catch (System.Exception)
-            {
-                return false;
-            }
-        }
-
         internal bool InstallSmartPrintingQueue()
         {
             bool bRet = false;

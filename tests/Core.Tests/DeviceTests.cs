@@ -106,6 +106,14 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void RemoteUtils_GetHostName_AnAddressWithoutReverseRecordKeepsTheAddress()
+        {
+            // A link-local client address has no reverse DNS record.
+            Assert.Equal("fe80::1%1", new RemoteUtils().GetHostName("fe80::1%1"));
+            Assert.Equal(string.Empty, new RemoteUtils().GetHostName(""));
+        }
+
+        [Fact]
         public void CJVirtualDevice_ConnectDisconnectAndProfileValues()
         {
             CJVirtualDevice device = Device();

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 
@@ -25,9 +26,16 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
         {
             if (!string.IsNullOrEmpty(ip))
             {
-                // Does a DNS reverse lookup that blocks and throws when the name cannot be
-                // resolved.
-                return Dns.GetHostEntry(ip).HostName;
+                // Does a DNS reverse lookup that blocks; an address without a reverse record
+                // keeps the address itself as its name.
+                try
+                {
+                    return Dns.GetHostEntry(ip).HostName;
+                }
+                catch (SocketException)
+                {
+                    return ip;
+                }
             }
             return string.Empty;
         }

@@ -123,8 +123,7 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
             selectedDeviceData = new Dictionary<string, string>(selectedDevice);
             ILog logger = new LogManager(MethodBase.GetCurrentMethod());
 
-            // When none of the files exists, xmlDoc keeps any earlier value and the result depends
-            // on an earlier load.
+            // When none of the files exists, no document is kept and the load fails.
             if (File.Exists(deviceProfile))
             {
                 xmlDoc = xmlLoader.LoadFile(deviceProfile);
@@ -140,10 +139,15 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
                 xmlDoc = xmlLoader.LoadFile(productConfig);
                 deviceDetails = DeviceDetails.ProductConfigDyn;
             }
+            else
+            {
+                xmlDoc = null;
+            }
 
             // The UUID ini file and firmware path always come from the profile path, even when
-            // another file was loaded.
+            // another file was loaded; a UUID read for an earlier device is dropped.
             usbconfigfile = deviceProfile;
+            uuid = null;
             if (xmlDoc == null || xmlDoc.DocumentElement == null)
             {
                 return false;
@@ -395,7 +399,7 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
                     }
                     foreach (XmlNode interfaceDescriptor in interfaceDescriptors.ChildNodes)
                     {
-                        XmlElement interfaceClass = interfaceDescriptor["Descriptor"]["InterfaceClass"];
+                        XmlElement interfaceClass = interfaceDescriptor["Descriptor"]?["InterfaceClass"];
                         if (interfaceClass != null)
                         {
                             XmlElement interfaceSubClass = interfaceDescriptor["Descriptor"]["InterfaceSubClass"];

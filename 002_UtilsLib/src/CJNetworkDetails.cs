@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
@@ -21,7 +22,7 @@ namespace UtilsLib
         public CJNetworkDetails(string ipOrHostName)
         {
             // An IP literal is used directly. Anything else is resolved through DNS and must yield
-            // at least two addresses.
+            // an IPv4 address.
             if (IPAddress.TryParse(ipOrHostName, out IPAddress))
             {
                 IPV4Addresss = IPAddress;
@@ -46,9 +47,13 @@ namespace UtilsLib
         {
             int macAddrLen = 6;
             byte[] macAddress = new byte[6];
+            // ARP resolves IPv4 addresses only; any other address has no hardware address here.
+            if (ipAddress.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork)
+                return PhysicalAddress.None;
             // The address bytes are packed into an int in their existing order, the order the
-            // native ARP call expects on little-endian Windows.
-            SendARP(System.BitConverter.ToInt32(ipAddress.GetAddressBytes(), 0), 0, macAddress, ref macAddrLen);
+            // native ARP call expects on little-endian Windows. A non-zero result is a failed lookup.
+            if (SendARP(System.BitConverter.ToInt32(ipAddress.GetAddressBytes(), 0), 0, macAddress, ref macAddrLen) != 0)
+                return PhysicalAddress.None;
 
             return new PhysicalAddress(macAddress);
 
@@ -60,15 +65,14 @@ namespace UtilsLib
         }
         public static IPAddress GETIPV4(string hostname)
         {
-            // This takes the second DNS result. It throws when DNS returns fewer than two
-            // addresses.
-            return Dns.GetHostAddresses(hostname)[1];  // For IPV4 LAN
+            // This takes the first IPv4 DNS result. It throws when DNS returns no IPv4 address.
+            return Dns.GetHostAddresses(hostname).First(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);  // For IPV4 LAN
 
         }
         public static IPAddress GETIPV6(string hostname)
         {
-            // This takes the first DNS result and throws when DNS returns none.
-            return Dns.GetHostAddresses(hostname)[0];  // For IPV6 LAN
+            // This takes the first IPv6 DNS result, or null when DNS returns no IPv6 address.
+            return Dns.GetHostAddresses(hostname).FirstOrDefault(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6);  // For IPV6 LAN
 
         }
 

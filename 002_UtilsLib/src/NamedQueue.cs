@@ -22,11 +22,14 @@ namespace UtilsLib
         public NamedQueue(string queueName)
         {
             Queuename = queueName.Trim().ToUpper();
-            if (!queueList.ContainsKey(Queuename))
+            lock (FileAccessLock)
             {
-                queueList.Add(Queuename, new Queue<byte>());
+                if (!queueList.ContainsKey(Queuename))
+                {
+                    queueList.Add(Queuename, new Queue<byte>());
+                }
+                Selectedqueue = queueList[Queuename];
             }
-            Selectedqueue = queueList[Queuename];
         }
 
         public int Read(ref byte[] buffer, int count, bool isAppend = false)

@@ -66,23 +66,22 @@ namespace UtilsLib
             bool isSuccess = false;
 
             // This records whether the folder already existed before any attempt to create it.
-            isSuccess = Directory.Exists(path);
+            bool exists = Directory.Exists(path);
 
             try
             {
-                if (!isSuccess)
+                if (!exists)
                 {
                     Directory.CreateDirectory(path);
                 }
+
+                // Created now, or already there and ignoreifexists set. A failed creation stays false.
+                isSuccess = !exists || ignoreifexists;
             }
             catch
             {
             }
 
-            if (ignoreifexists)
-            {
-                isSuccess = true;
-            }
             return isSuccess;
         }
 
@@ -487,8 +486,11 @@ namespace UtilsLib
                         // Create the subdirectory.
                         string temppath = System.IO.Path.Combine(destDirName, subdir.Name);
 
-                        // Copy the subdirectories.
-                        DirectoryCopy(subdir.FullName, temppath, copySubDirs);
+                        // Copy the subdirectories; a failed subfolder fails the whole copy.
+                        if (!DirectoryCopy(subdir.FullName, temppath, copySubDirs))
+                        {
+                            return false;
+                        }
                     }
                 }
                 return true;

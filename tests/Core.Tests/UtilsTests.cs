@@ -92,5 +92,75 @@ namespace Core.Tests
             Assert.Equal(pdf, File.ReadAllBytes(saved));
             Directory.Delete(folder, true);
         }
+
+        [Fact]
+        public void CJNetworkDetails_PicksAddressesByFamilyAndGivesNoMacForIPv6()
+        {
+            Assert.Equal(IPAddress.Loopback, CJNetworkDetails.GETIPV4("127.0.0.1"));
+            Assert.Null(CJNetworkDetails.GETIPV6("127.0.0.1"));
+            Assert.Equal(IPAddress.IPv6Loopback, CJNetworkDetails.GETIPV6("::1"));
+            Assert.Equal(PhysicalAddress.None, CJNetworkDetails.GetMacAddress(IPAddress.IPv6Loopback));
+        }
+
+        [Fact]
+        public void ToHexByteArray_PadsEveryOddDigitCount()
+        {
+            Assert.Equal(new byte[] { 0x01, 0x23, 0x45 }, UtilsLib.Common.Convert.ToHexByteArray(0x12345));
+            Assert.Equal(new byte[] { 0x01, 0x23, 0x45, 0x67 }, UtilsLib.Common.Convert.ToHexByteArray(0x1234567));
+            Assert.Equal(new byte[] { 0x0A, 0xBC }, UtilsLib.Common.Convert.ToHexByteArray(0xABC));
+        }
+
+        [Fact]
+        public void NamedQueue_ConcurrentConstructionKeepsOneQueuePerName()
+        {
+            string prefix = Guid.NewGuid().ToString("N");
+            System.Threading.Tasks.Parallel.For(0, 100000, i => new NamedQueue(prefix + i / 2).Write(new byte[] { 1 }, 0, 1));
+
+            for (int i = 0; i < 50000; i++)
+            {
+                Assert.Equal(2, new NamedQueue(prefix + i).Length);
+            }
+        }
+
+        [Fact]
+        public void GetNamespacesUsedIn_ListsOnlyNamespaceDeclarations()
+        {
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<root xmlns:a=\"urn:a\" id=\"7\" xml:lang=\"en\"><a:x/></root>");
+
+            var namespaces = UtilsLib.Common.Common.GetNamespacesUsedIn(doc);
+            Assert.Equal("urn:a", namespaces["a"]);
+            Assert.Single(namespaces);
+        }
+
+        [Fact]
+        public void CreateDirectoryTree_ReportsCreatedExistingAndFailedFolders()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Assert.True(UtilsLib.Path.CreateDirectoryTree(folder, false));
+            Assert.True(Directory.Exists(folder));
+            Assert.False(UtilsLib.Path.CreateDirectoryTree(folder, false));
+            Assert.True(UtilsLib.Path.CreateDirectoryTree(folder));
+
+            string file = Path.Combine(folder, "file");
+            File.WriteAllText(file, "x");
+            Assert.False(UtilsLib.Path.CreateDirectoryTree(Path.Combine(file, "sub")));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void MoveFolderContent_KeepsTheSourceWhenASubfolderFailsToCopy()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string source = Path.Combine(root, "source"), destination = Path.Combine(root, "destination");
+            Directory.CreateDirectory(Path.Combine(source, "sub"));
+            Directory.CreateDirectory(Path.Combine(destination, "sub"));
+            File.WriteAllText(Path.Combine(source, "sub", "a.txt"), "new");
+            File.WriteAllText(Path.Combine(destination, "sub", "a.txt"), "old");
+
+            Assert.False(UtilsLib.Path.MoveFolderContent(source, destination));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(source, "sub", "a.txt")));
+            Directory.Delete(root, true);
+        }
     }
 }

@@ -194,7 +194,8 @@ namespace UtilsLib.Common
 			{
 				foreach (XmlNode attribute in doccument.DocumentElement.Attributes)
 				{
-					if (!String.IsNullOrEmpty(attribute.LocalName) &&
+					if (attribute.Prefix == "xmlns" &&
+						!String.IsNullOrEmpty(attribute.LocalName) &&
 						attribute.LocalName != "xmlns" && 
 						attribute.LocalName != "xml" &&
 						!namespaceList.ContainsKey(attribute.LocalName))

@@ -29,9 +29,9 @@ namespace UtilsLib.Common
 
 		public static byte[] HexStringToByteArray(string hex)
 		{
-			// Pads odd lengths 1 and 3 to even so pairs line up: "A" gives {0x0A}, "ABC" gives
-			// {0x0A, 0xBC}. Other odd lengths are not padded.
-			if (hex.Length == 1 || hex.Length == 3)
+			// Pads any odd length to even so pairs line up: "A" gives {0x0A}, "ABC" gives
+			// {0x0A, 0xBC}.
+			if (hex.Length % 2 == 1)
 			{
 				hex = '0' + hex;
 			}

@@ -24,10 +24,11 @@ namespace UtilsLib
         }
 
         /// <summary>
-        /// Any failure here is swallowed, so a caller cannot tell whether the binding was made.
+        /// Returns false, and logs the error, when adding the certificate or binding it fails.
         /// </summary>
-        public static void InstallCertFromHPIPSC(IPEndPoint endpoint, X509Certificate2 cert)
+        public static bool InstallCertFromHPIPSC(IPEndPoint endpoint, X509Certificate2 cert)
         {
+            ILog log = new LogManager(System.Reflection.MethodBase.GetCurrentMethod());
             try
             {
                 // netsh refuses to add a binding for an ipport that already has one, so any old
@@ -42,9 +43,12 @@ namespace UtilsLib
                 // does not match.
                 BindCertToEndpoint(cert, endpoint);
                 VerifyCertBoundToEndpoint(cert, endpoint);
+                return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                log.Error(string.Format("Failed to install and bind the certificate:'{0}'", ex.Message));
+                return false;
             }
         }
 
@@ -236,7 +240,7 @@ namespace UtilsLib
             ExecuteProcess(
                 makeCertPath,
                 String.Format(
-                    @"-sk server -sky exchange -pe -n CN={0} -ir LocalMachine -is Root -ic {1} -sr LocalMachine -ss My {2}",
+                    @"-sk server -sky exchange -pe -n CN={0} -ir LocalMachine -is Root -ic ""{1}"" -sr LocalMachine -ss My ""{2}""",
                     Environment.MachineName, caName, saveLocation),
                 "Succeeded");
             return saveLocation;
@@ -265,7 +269,7 @@ namespace UtilsLib
             }
             ExecuteProcess(
                 makeCertPath,
-                String.Format(@"-sk RootCA -sky signature -pe -n CN={0} -r -sr LocalMachine -ss Root {1}",
+                String.Format(@"-sk RootCA -sky signature -pe -n CN={0} -r -sr LocalMachine -ss Root ""{1}""",
                                 Environment.MachineName, saveLocation),
                 "Succeeded");
             // The caller passes this path as makecert's -ic issuer certificate file.

@@ -224,6 +224,9 @@ namespace UtilsLib
             int startIndex = -1;
             int skipLen = 0;
 
+            // The packet that starts a job is not judged by the packet-length rule below.
+            bool isFirstPacket = !IsPrintHeaderFound;
+
             // A new job starts, so the per-format flags from the previous job are cleared.
             if (!IsPrintHeaderFound)
             {
@@ -249,6 +252,7 @@ namespace UtilsLib
                         dataLength = printJobData.Length;
                         _documentFormat = PrintJobManager.DocumentFormatType.Unknown;
                         IsPrintHeaderFound = true;
+                        endData = EndDelimiter;
                     }
                     else if (-1 != (startIndex = Common.Common.SearchBytePattern(StartPdfData, printJobData, 0)) && -1 == (startIndex = Common.Common.SearchBytePattern(StartPclm, printJobData, 0)))
                     {
@@ -320,6 +324,7 @@ namespace UtilsLib
                     {
                         logger.Debug("Processing Data of unknown format");
 
+                        dataLength = printJobData.Length;
                         _documentFormat = DocumentFormatType.Unknown;
                         IsPrintHeaderFound = true;
                         endData = EndDelimiter;
@@ -333,8 +338,8 @@ namespace UtilsLib
 
             if (endIndex >= 0)
             {
-                //look for sequence 'ffd9' as there can be zeros after it
-                bool isNotValidJpeg = isJpeg && ((endIndex + 4) < printJobData.Length);
+                //look for sequence 'ffd9' as there can be zeros or the chunked data's end after it
+                bool isNotValidJpeg = isJpeg && ((endIndex + 4) < printJobData.Length) && Common.Common.SearchBytePattern(EndDelimiter, printJobData, endIndex) < 0;
 
                 if (!isNotValidJpeg)
                 {
@@ -360,7 +365,7 @@ namespace UtilsLib
             {
                 // URF and Unknown streams may have no reliable end marker. The packet-length rule
                 // above ends them instead.
-                if (isURF || _documentFormat == PrintJobManager.DocumentFormatType.Unknown)
+                if (!isFirstPacket && (isURF || _documentFormat == PrintJobManager.DocumentFormatType.Unknown))
                 {
                     if (dataLength >= printJobData.Length)
                     {

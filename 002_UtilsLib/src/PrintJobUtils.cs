@@ -206,7 +206,7 @@ namespace UtilsLib
                         if (bitmap != null)
                         {
                             string name = fname + "_Copy" + index.ToString() + fileExtnsn;
-                            bitmap.Save(name);
+                            bitmap.Save(name, ImageFormat.Jpeg);
                         }
                         else
                         {
@@ -218,7 +218,7 @@ namespace UtilsLib
                 {
                     if (bitmap != null)
                     {
-                        bitmap.Save(fname + fileExtnsn);
+                        bitmap.Save(fname + fileExtnsn, ImageFormat.Jpeg);
                     }
                     else
                     {
@@ -244,10 +244,36 @@ namespace UtilsLib
             try
             {
                 var encoding = System.Text.Encoding.GetEncoding("iso-8859-1");
-                string pattern = "(\r\n(?<binaryText>[\\d+|[a-f]+|[A-F]+])\r\n)";
-                string strTemp = Regex.Replace(encoding.GetString(_printJobData), pattern, "");
-                
-                data = encoding.GetBytes(strTemp);
+                string text = encoding.GetString(_printJobData);
+                // A chunk is its size in hex, CRLF, that many bytes, CRLF; the zero size and a CRLF
+                // end the data. The data starts inside the first chunk and may be cut after the
+                // format's end marker, so the size lines are the first run in which each chunk ends
+                // where the next size line starts, ending nearest the end of the data. Data bytes
+                // that only look like a size line stay.
+                Regex sizeLine = new Regex("\\G\r\n(?<binaryText>[0-9a-fA-F]{1,7})\r\n(?:\r\n\\z)?");
+                List<Match> sizeLines = new List<Match>();
+                int bestOverrun = int.MaxValue;
+                for (int first = text.IndexOf("\r\n"); first >= 0 && bestOverrun > 0; first = text.IndexOf("\r\n", first + 1))
+                {
+                    List<Match> run = new List<Match>();
+                    int at = first;
+                    for (Match match; at < text.Length && (match = sizeLine.Match(text, at)).Success; at = match.Index + match.Length + System.Convert.ToInt32(match.Groups["binaryText"].Value, 16))
+                    {
+                        run.Add(match);
+                    }
+                    if (run.Count > 0 && at >= text.Length && at - text.Length < bestOverrun)
+                    {
+                        sizeLines = run;
+                        bestOverrun = at - text.Length;
+                    }
+                }
+                var strTemp = new System.Text.StringBuilder(text);
+                for (int i = sizeLines.Count - 1; i >= 0; i--)
+                {
+                    strTemp.Remove(sizeLines[i].Index, sizeLines[i].Length);
+                }
+
+                data = encoding.GetBytes(strTemp.ToString());
                 log.Debug("Replaced chunk size successfully");
             }
             catch (Exception ex)

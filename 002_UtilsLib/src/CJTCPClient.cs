@@ -162,10 +162,9 @@ namespace UtilsLib
 
                 if (webResponse != null)
                 {
-                    // The response is never disposed, so its connection is not released here.
-                    Stream responseStream = webResponse.GetResponseStream();
-
                     byte[] responseData = null;
+                    // Closing the response stream releases the connection for the next request.
+                    using (Stream responseStream = webResponse.GetResponseStream())
                     using (MemoryStream ms = new MemoryStream())
                     {
                         if (responseStream != null)

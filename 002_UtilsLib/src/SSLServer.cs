@@ -290,6 +290,9 @@ namespace UtilsLib
             catch (Exception ex)
             {
                 log.Debug("Error while SSL Data receiving..." + ex.Message);
+                if (sState.sslStream != null)
+                    sState.sslStream.Close();
+                handler.Close();
             }
         }
         private void StartSSLSession(IAsyncResult ar)
@@ -311,6 +314,9 @@ namespace UtilsLib
             catch (Exception ex)
             {
                 log.Error("Network Stream read failed. Unexpected error " + ex.Message);
+                sslStream.Close();
+                if (handler != null)
+                    handler.Close();
                 return;
             }
            

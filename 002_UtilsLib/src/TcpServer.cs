@@ -26,10 +26,12 @@ namespace UtilsLib
 		private TcpListener listener;
 
 		/// <summary>
-		/// Shared by every connection, so concurrent reads on different clients all clear and fill
-		/// the same header.
+		/// One header per thread: a read callback clears, fills and sends it on its own thread, so
+		/// concurrent reads on different clients do not share it.
 		/// </summary>
-		protected HTTPHeader Header { get; private set; }
+		protected HTTPHeader Header { get { return header.Value; } }
+
+		private readonly ThreadLocal<HTTPHeader> header = new ThreadLocal<HTTPHeader>(() => new HTTPHeader());
 
 		private Thread ListenerThread { get; set; }
 
@@ -53,7 +55,6 @@ namespace UtilsLib
 			IPAddress = ipaddress;
 			Port = port;
 			listener = null;
-			Header = new HTTPHeader();
 		}
 
 		/// <summary>
@@ -334,6 +335,11 @@ namespace UtilsLib
 					state.DataStream = client.GetStream();
 					stream.BeginRead(state.buffer, 0, state.buffer.Length, ReadCallback, state);
 				}
+			}
+			else
+			{
+				// The client closed its side, so the connection is closed here too.
+				client.Close();
 			}
 		}
 

@@ -134,6 +134,11 @@ namespace UtilsLib
 			{
 				this.ListenerThread = null;
 			}
+			// Closing the socket frees the port and ends a receive that is still blocked.
+			if (this.listenerSocket != null)
+			{
+				this.listenerSocket.Close();
+			}
 		}
 
 		protected virtual void Bind()
@@ -191,28 +196,29 @@ namespace UtilsLib
 
 			while (true)
 			{
+				byte[] recivedData = new byte[UdpServer.MaxMessageSize];
+				int receivedDataLength = 0;
+
+				try
+				{
+					receivedDataLength = listenerSocket.ReceiveFrom(recivedData, 0,
+								UdpServer.MaxMessageSize, SocketFlags.None, ref vTempReceivePoint);
+				}
+				catch (Exception ex)
+				{
+					logger.Error("UDP Listener's Thread Function failed to recieve data from remote connection. Unexpected Error : " + ex.Message);
+				}
+
+				// A failed receive leaves the length at 0, so the loop just waits for the next
+				// datagram.
+				if (receivedDataLength == 0)
+					continue;
+
 				// The lock is static, so handling of one datagram never overlaps another in any
-				// UdpServer in the process.
+				// UdpServer in the process; it is taken after the receive so a server waiting for
+				// a datagram does not block the others.
 				lock (FileAccessLock)
 				{
-					byte[] recivedData = new byte[UdpServer.MaxMessageSize];
-					int receivedDataLength = 0;
-
-					try
-					{
-						receivedDataLength = listenerSocket.ReceiveFrom(recivedData, 0,
-									UdpServer.MaxMessageSize, SocketFlags.None, ref vTempReceivePoint);
-					}
-					catch (Exception ex)
-					{
-						logger.Error("UDP Listener's Thread Function failed to recieve data from remote connection. Unexpected Error : " + ex.Message);
-					}
-
-					// A failed receive leaves the length at 0, so the loop just waits for the next
-					// datagram.
-					if (receivedDataLength == 0)
-						continue;
-
 					byte[] responseData = null;
 					int responseLength = 0;
 					bool isUnicastEx = false;
@@ -232,9 +238,11 @@ namespace UtilsLib
 							}
 							else
 							{
+								// The listening socket is not connected, so the reply goes to the
+								// sender's endpoint from the receive.
 								this.SendUnicast(responseData, ((IPEndPoint)
-									listenerSocket.RemoteEndPoint).Address.ToString(),
-									((IPEndPoint)listenerSocket.RemoteEndPoint).Port);
+									vTempReceivePoint).Address.ToString(),
+									((IPEndPoint)vTempReceivePoint).Port);
 							}
 						}
 						catch (Exception ex)

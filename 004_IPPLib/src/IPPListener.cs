@@ -49,9 +49,8 @@ namespace IPPLib
         /// <param name="cjvDevice">The IPP Virtual device.</param>
         public IPPListener(VirtualDeviceLib.CJVirtualDevice cjvDevice) : base(cjvDevice.NetworkInfo.IpAddressToString, 631)
         {
-            // ippport is not set on this path, so it stays 0 even though the server binds to 631.
-            // The port checks in ProcessMessage then never match 631 or 632, and only the
-            // NONE case refuses a request.
+            // The port the server binds, so the port checks in ProcessMessage apply to it.
+            this.ippport = 631;
             this.SetDefaultValues(cjvDevice);
         }
 

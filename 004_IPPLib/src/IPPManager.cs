@@ -905,7 +905,10 @@ namespace IPPLib
             }
             catch (Exception ex)
             {
+                // No document-uri, or a value that cannot be read: the request is refused.
                 log.Debug(string.Format("Fail to create response for :'{0}', Error:" + ex.Message, OperationId.SendUri));
+                ippJob.IsStartJobAttributeFound = false;
+                return GenerateInvalidRequestResponse(ippRequest, ProcessMessageCode.Unknown);
             }
             IPPMessage message = GeneratePrintUriResponse(ippRequest);
             IPPMessage.RequestId = requestId;
@@ -947,7 +950,9 @@ namespace IPPLib
             }
             catch (Exception ex)
             {
+                // No document-uri, or a value that cannot be read: the request is refused.
                 log.Debug(string.Format("Fail to create response for :'{0}', Error:" + ex.Message, OperationId.PrintUri));
+                return GenerateInvalidRequestResponse(ippRequest, ProcessMessageCode.Unknown);
             }
             IPPMessage message = GeneratePrintUriResponse(ippRequest);
             IPPMessage.RequestId = requestId;

@@ -701,9 +701,7 @@ namespace IPPLib
 
                     int index = attributeList.FindIndex(x => Encoding.ASCII.GetString(x.Name) == pair.Key);
 
-                    // Index 0 is never updated because the test is "> 0", so an attribute in the
-                    // first position keeps its value.
-                    if (index > 0)
+                    if (index >= 0)
                     {
                         attributeList[index].Value = Common.Convert.ToByteArray(pair.Value);
 
@@ -1127,7 +1125,6 @@ namespace IPPLib
                             else
                                 newValue = Common.Common.ReplaceWith(Encoding.ASCII.GetString(attributeList[i].Value), @"\b(\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{1,3})\b", ipAddress + ":443", RegexOptions.None);
                         }
-                        newValue = Common.Common.ReplaceWith(newValue, @"\b(:\d{3})\b", ":443", RegexOptions.None);
                         attributeList[i].Value = Common.Convert.ToByteArray(newValue);
 
                         attributeList[i].SizeOfValue = Common.Convert.ToByteArray(newValue.Length);

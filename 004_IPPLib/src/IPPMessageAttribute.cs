@@ -163,6 +163,9 @@ namespace IPPLib
                 }
                 catch
                 {
+                    // A name longer than the data leaves no offset for the value: the message is
+                    // not parsed further.
+                    throw;
                 }
 
                 this.SizeOfValue = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, 2);

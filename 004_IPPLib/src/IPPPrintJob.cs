@@ -214,8 +214,13 @@ namespace IPPLib
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                // The download failed, so there is no document to save; the printer is ready for
+                // the next job.
+                ILog log = new LogManager(MethodInfo.GetCurrentMethod());
+                log.Error("Remote document download failed : " + ex.Message);
+                PrintJobManager.Jobstatus = PrintJobManager.PrintJobStatus.Ready;
             }
         }
 

@@ -130,7 +130,7 @@ namespace IPPLib
             catch (Exception ex)
             {
                 logger.Error(ex.ToString());
-
+                base.Message += "IPP Recording Failed : " + ex.Message + "\r\n";
             }
             errorMessage = base.Message;
 

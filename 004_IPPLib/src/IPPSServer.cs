@@ -95,6 +95,11 @@ namespace IPPLib
             log.Debug("IPP Server Thread starting...");
             lock (_initLock)
             {
+                // Stop drops the thread, so a start after a stop makes a new one.
+                if (this.ListnerThread == null)
+                {
+                    this.ListnerThread = new Thread(IppsListner.Register);
+                }
                 this.ListnerThread.Start();
                 this.IsStarted = true;
             }

@@ -103,9 +103,13 @@ namespace IPPLib
 
             log.Debug("Configured.");
 
-            // The host already holds a ServiceDebugBehavior and no ServiceThrottlingBehavior.
+            // The host already holds a ServiceDebugBehavior; a ServiceThrottlingBehavior only
+            // when its configuration adds one.
             this.IppHost.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
-            this.IppHost.Description.Behaviors.Add(new ServiceThrottlingBehavior());
+            if (this.IppHost.Description.Behaviors.Find<ServiceThrottlingBehavior>() == null)
+            {
+                this.IppHost.Description.Behaviors.Add(new ServiceThrottlingBehavior());
+            }
             this.IppHost.AddServiceEndpoint(typeof(IIPPService), new WebHttpBinding(WebHttpSecurityMode.None) { ContentTypeMapper = new UtilsLib.Framework.CustomWebContentTypeMapper() }, string.Empty).Behaviors.Add(new WebHttpBehavior());
             this.IppHost.UnknownMessageReceived += this.UnknownMessageReceived;
 

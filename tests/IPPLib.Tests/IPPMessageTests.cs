@@ -5,7 +5,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using IPPLib;
 using IPPLib.Enumerations;
 using UtilsLib;
@@ -20,7 +22,7 @@ namespace IPPLib.Tests
 {
     /// <summary>
     /// IPP requests parsed by IPPMessage and answered by IPPManager for the sample device, directly
-    /// and through the WCF listener.
+    /// and through the WCF and TCP listeners.
     /// </summary>
     public class IPPMessageTests
     {
@@ -94,6 +96,109 @@ namespace IPPLib.Tests
             byte[] reply = Answer(GetPrinterAttributesRequest(new byte[] { 0, 0 }, "printer-state")).GetAsBuffer();
 
             Assert.Equal(new byte[] { 0x05, 0x03 }, reply.Skip(2).Take(2));
+        }
+
+        [Fact]
+        public void UpdateIPAddress_FollowOnPrinterUris_GetTheDeviceAddressAndOnlyIppsGetsPort443()
+        {
+            IPPMessage.attributeList.Clear();
+            IPPMessage.attributeList.AddRange(new[] {
+                new IPPMessageAttribute(0x45, "printer-uri-supported", "ipp://10.0.0.5/ipp/print"),
+                new IPPMessageAttribute(0x45, "", "ipps://10.0.0.5:631/ipp/print"),
+                new IPPMessageAttribute(0x45, "", "ipp://10.0.0.5:631/ipp/print") });
+
+            Assert.True(new IPPMessage(ActionType.Response).UpdateIPAddress("127.0.0.1"));
+
+            Assert.Equal(new[] { "ipp://127.0.0.1/ipp/print", "ipps://127.0.0.1:443/ipp/print", "ipp://127.0.0.1:631/ipp/print" },
+                IPPMessage.attributeList.Select(a => Encoding.ASCII.GetString(a.Value)));
+        }
+
+        [Fact]
+        public void IppServer_StartedAgainAfterStop_AnswersARequest()
+        {
+            var server = new IPPServer(device, 18633);
+            Assert.True(server.Start());
+            Connect(18633).Close();
+            server.Stop();
+
+            Assert.True(server.Start());
+            try
+            {
+                using (TcpClient client = Post(18633, GetPrinterAttributesRequest(new byte[] { 1, 1 }, "printer-state")))
+                {
+                    string reply = Encoding.ASCII.GetString(ReadToEnd(client));
+                    Assert.StartsWith("HTTP/1.1 200", reply);
+                    Assert.Contains("printer-state", reply);
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void IppListenerOnPort631_DeviceWithOnlyIpps_RefusesAPlainRequest()
+        {
+            Constants.PRINT_SUPPORTED_PROTOCOL supported = IPPListener.printSupportedProtocol;
+            var listener = new IPPListener(device);
+            // As read from PrintSettings.xml with IPPSupport disabled and IPPSSupport enabled.
+            IPPListener.printSupportedProtocol = Constants.PRINT_SUPPORTED_PROTOCOL.IPPS_SUPPORT;
+            listener.Register();
+            try
+            {
+                using (TcpClient client = Post(Constants.IppPort, GetPrinterAttributesRequest(new byte[] { 1, 1 }, "printer-state")))
+                {
+                    // A refused request gets no reply, and the connection is left open.
+                    Assert.False(client.Client.Poll(2000000, SelectMode.SelectRead));
+                }
+            }
+            finally
+            {
+                listener.Unregister();
+                IPPListener.printSupportedProtocol = supported;
+            }
+        }
+
+        /// <summary>
+        /// A connection to the port, made once it accepts.
+        /// </summary>
+        private static TcpClient Connect(int port)
+        {
+            for (int tries = 0; ; tries++)
+            {
+                try
+                {
+                    return new TcpClient("127.0.0.1", port);
+                }
+                catch (SocketException) when (tries < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        /// <summary>
+        /// An HTTP POST of the IPP request, sent once the port accepts; the reply is read from
+        /// the returned connection.
+        /// </summary>
+        private static TcpClient Post(int port, byte[] ipp)
+        {
+            TcpClient client = Connect(port);
+            byte[] request = Encoding.ASCII.GetBytes("POST /ipp/print HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: application/ipp\r\nContent-Length: " + ipp.Length + "\r\n\r\n")
+                .Concat(ipp).ToArray();
+            client.GetStream().Write(request, 0, request.Length);
+            return client;
+        }
+
+        private static byte[] ReadToEnd(TcpClient client)
+        {
+            client.ReceiveTimeout = 10000;
+            using (var reply = new MemoryStream())
+            {
+                client.GetStream().CopyTo(reply);
+                return reply.ToArray();
+            }
         }
 
         [Fact]

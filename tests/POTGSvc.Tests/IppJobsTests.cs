@@ -4,11 +4,16 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using IPPLib;
+using UtilsLib;
+using VdfUtilsLib;
+using VirtualDeviceLib;
 using Xunit;
+using Path = System.IO.Path;
 
 namespace POTGSvc.Tests
 {
@@ -188,6 +193,17 @@ namespace POTGSvc.Tests
         }
 
         [Fact]
+        public void J8_PrintUriAndSendUri_WithoutDocumentUri_GetBadRequest()
+        {
+            RunService("vdf", 47644, port =>
+            {
+                Assert.Equal(0x0400, Ipp(port, Request(0x03, null)).Status);
+                int id = Ipp(port, Request(0x05, null)).Int("job-id");
+                Assert.Equal(0x0400, Ipp(port, Request(0x07, null, 0x21, "job-id", id, 0x22, "last-document", true)).Status);
+            });
+        }
+
+        [Fact]
         public void J9_BadVersionAndMissingAttributes_GetTheErrorReplies()
         {
             RunService("vdf", 47640, port =>
@@ -220,6 +236,40 @@ namespace POTGSvc.Tests
                 Assert.Equal(0, printed.Status);
                 AssertSaved(printed.Int("job-id"), ".pdf", Pdf);
             });
+        }
+
+        [Fact]
+        public void J10_Ipps_ServerStartedAgainAfterStop_AnswersARequest()
+        {
+            // The service never starts a server again, so this one runs here; under Mono its
+            // certificate path lies in the working directory, as for the service.
+            string folder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = OutputFolder;
+            try
+            {
+                NetworkInterface loopback = NetworkInterface.GetAllNetworkInterfaces().First(nic => nic.NetworkInterfaceType == NetworkInterfaceType.Loopback);
+                var device = new CJVirtualDevice(new NetAdapterInfo(loopback, IPAddress.Loopback, "host", false), VdfManager.GetVirtualDeviceInfo(Path.Combine(".", "vdf")));
+                device.SetDeviceProfileValues(null, "0A1B2C3D4E5F", null);
+                var server = new IPPSServer(device);
+                Assert.True(server.Start());
+                WaitUntilAccepting(IPPLib.Constants.IppsPort);
+                server.Stop();
+
+                Assert.True(server.Start());
+                try
+                {
+                    WaitUntilAccepting(IPPLib.Constants.IppsPort);
+                    Assert.Equal(0, Ipp("https://127.0.0.1:443/ipp/print", Request(0x0B, null, 0x44, "requested-attributes", "printer-make-and-model")).Status);
+                }
+                finally
+                {
+                    server.Stop();
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = folder;
+            }
         }
 
         [Fact]
@@ -317,6 +367,15 @@ namespace POTGSvc.Tests
                 Assert.Contains("Stopped.", output);
             }
             return File.ReadAllText(Path.Combine(temp, "POTGSvc.log"));
+        }
+
+        private static void WaitUntilAccepting(int port)
+        {
+            for (int tries = 0; !Accepts(port); tries++)
+            {
+                Assert.True(tries < 50, "Port " + port + " does not accept.");
+                Thread.Sleep(100);
+            }
         }
 
         private static bool Accepts(int port)

@@ -70,7 +70,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                         {
                             // Get io:ResourceType element value
                             XmlElement resourceTypeElem =
-                                node[@"map:ResourceNode"][@"map:ResourceType"][@"io:IoMgmtResourceType"];
+                                node[@"map:ResourceNode"]?[@"map:ResourceType"]?[@"io:IoMgmtResourceType"];
                             if (resourceTypeElem == null)
                             {
                                 iLog.Error(
@@ -80,11 +80,10 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
 
                             string adapterType = resourceTypeElem.InnerText.Trim().ToLower().Replace(@"adapter", "");
 
-                            // Every wifi adapter matches whatever the device's adapter type is;
-                            // ethernet matches only on an Ethernet device. Several adapters may be
-                            // updated, since there is no break.
+                            // Ethernet matches only on an Ethernet device and wifi only on a wifi
+                            // device. Several adapters may be updated, since there is no break.
                             if ((@"ethernet" == adapterType && CJvDevice.NetworkInfo.NetAdapterType == AdapterType.Ethernet)
-                                || @"wifi" == adapterType)
+                                || (@"wifi" == adapterType && CJvDevice.NetworkInfo.NetAdapterType == AdapterType.Wifi))
                             {
                                 // Update Mac Address
                                 var macAddressElem = node[@"io:HardwareConfig"]?[@"dd:MacAddress"];
@@ -181,8 +180,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     // MAC edits are dropped.
                     if (isMacAddressUpdated)
                     {
-                        Save();
-                        return true;
+                        return Save();
                     }
                 }
                 catch (Exception ex)
@@ -241,8 +239,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     // with the failure logged.
                     if (isConnectionStatusUpdated)
                     {
-                        Save();
-                        return true;
+                        return Save();
                     }
                 }
                 catch (Exception ex)
@@ -285,8 +282,8 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                         if (node.LocalName.Trim().Equals(@"Adapter"))
                         {
                             // Get Adapter Name element value
-                            XmlElement adapterNameElem = node[@"map:ResourceNode"][@"map:ResourceType"]
-                                [@"io:IoMgmtResourceType"];
+                            XmlElement adapterNameElem = node[@"map:ResourceNode"]?[@"map:ResourceType"]
+                                ?[@"io:IoMgmtResourceType"];
                             if (adapterNameElem == null)
                             {
                                 iLog.Error(

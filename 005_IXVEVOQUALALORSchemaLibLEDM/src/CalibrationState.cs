@@ -55,7 +55,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     // Save data as xml into file
                     XmlDocument doc = new XmlDocument();
                     // The action is inserted as raw markup, so a value containing '<' or '&' makes
-                    // LoadXml throw, which is only logged.
+                    // LoadXml throw, which is logged and gives false.
                     doc.LoadXml("<?xml version=\"1.0\" encoding=\"UTF-8\"?> \r\n" +
                                 "<!-- THIS DATA SUBJECT TO DISCLAIMER(S) INCLUDED WITH THE PRODUCT OF ORIGIN. --> \r\n" +
                                 "<CalibrationState xmlns=\"http://www.hp.com/schemas/imaging/con/cnx/markingagentcalibration/2009/04/08\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"http://www.hp.com/schemas/imaging/con/cnx/markingagentcalibration/2009/04/08 MarkingAgentCalibration_025.xsd\">" +
@@ -67,10 +67,10 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                 {
                     // Log error
                     iLog.Error(@"New job file saving failed. " + ex.Message);
+                    return false;
                 }
             }
 
-            // Always returns true, even when the save failed inside the catch.
             return true;
         }
 
@@ -102,10 +102,10 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                 {
                     // Log error
                     iLog.Error(@"New job file saving failed. " + ex.Message);
+                    return false;
                 }
             }
 
-            // Always returns true, even when the save failed inside the catch.
             return true;
         }
 

@@ -55,10 +55,9 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                                 if (color_Node == null)
                                 {
                                     log.Error("Cannot load 'dd:ConsumableLabelCode' element. Error : Invalid XML.");
-                                    // A ConsumableInfo without a label stops the scan completely,
-                                    // so entries after it are not returned, unlike the continue
-                                    // used for a missing level.
-                                    break;
+                                    // A ConsumableInfo without a label is skipped, like one
+                                    // without a level.
+                                    continue;
                                 }
 
                                 var consumableLabelCode = color_Node.InnerText.Trim();
@@ -159,8 +158,8 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
         }
 
         /// <summary>
-        /// Updates the first ConsumableInfo whose label equals the stored label. Returns true even
-        /// when the file fails to load or nothing matches; only the Save result can turn it false.
+        /// Updates the first ConsumableInfo whose label equals the stored label. Returns true only
+        /// when it was saved; a failed load, an error or no match gives false.
         /// </summary>
         public bool UpdateCosumableInfo()
         {
@@ -196,7 +195,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     log.Debug("Failed to update CCD in UpdateCosumableInfo" + ex.Message);
                 }
             }
-            return true;
+            return false;
         }
         #endregion
     }

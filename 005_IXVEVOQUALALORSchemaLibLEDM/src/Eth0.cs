@@ -79,8 +79,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     // Save IPv4Address only when its updated
                     if (isIpChanged)
                     {
-                        Save();
-                        return true;
+                        return Save();
                     }
                 }
                 catch (Exception ex)

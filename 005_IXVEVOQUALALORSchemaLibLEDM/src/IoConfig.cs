@@ -70,10 +70,8 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                         ioDeviceConfig_Node_DefaultHostname.InnerText = hostname;
                     }
 
-                    // Returns true even if Save fails, and also when neither element was found.
-                    this.Save();
-
-                    return true;
+                    // Returns true also when neither element was found.
+                    return this.Save();
                 }
                 catch (Exception ex)
                 {

@@ -73,8 +73,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
         }
 
         /// <summary>
-        /// Write errors are swallowed, so true only means a document and a file name were present,
-        /// not that the write succeeded.
+        /// True only when the document was written; a write error is logged and gives false.
         /// </summary>
         protected bool Save()
         {
@@ -87,8 +86,10 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     {
                         this.doccument.Save(this.FileName);
                     }
-                    catch
+                    catch (System.Exception ex)
                     {
+                        log.Error(string.Format("Cannot save LEDM file '{0}'. Error : {1}", FileName, ex.Message));
+                        return false;
                     }
                 }
 

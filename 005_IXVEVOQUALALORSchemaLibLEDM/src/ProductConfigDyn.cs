@@ -41,8 +41,9 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
 
                     return dd_ProductNumber.InnerText.Trim();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    log.Error("Cannot Get product number. Unexpected error" + ex.Message);
                 }
             }
             else
@@ -91,17 +92,15 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                         {
                             XmlNode resourceUri = ewsNode.OwnerDocument.CreateNode(XmlNodeType.Element, "dd:ResourceURI", ewsNode.GetNamespaceOfPrefix("dd"));
 
-                            resourceUri.InnerText = "http://" + ip;
+                            // An IPv6 address goes in brackets, as a URL needs.
+                            resourceUri.InnerText = ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? "http://[" + ip + "]" : "http://" + ip;
                             // Each insert goes straight after the first child, so the addresses
-                            // end up in reverse order, ahead of the kept last node. IPv6 addresses
-                            // come out without brackets.
+                            // end up in reverse order, ahead of the kept last node.
                             ewsNode.InsertAfter(resourceUri, ewsNode.FirstChild);
 
                         }
                     }
-                    this.Save();
-
-                    return true;
+                    return this.Save();
                 }
                 catch (Exception ex)
                 {
@@ -129,8 +128,8 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
             {
                 try
                 {
-                    // A missing intermediate element throws, and the empty catch ends in the
-                    // generic error and an empty string.
+                    // A missing intermediate element throws; the catch logs it and an empty
+                    // string is returned.
                     XmlElement dd_Version_Revision = this.DoccumentRootElement["prdcfgdyn:ProductInformation"]["dd:Version"]["dd:Revision"];
                     if (dd_Version_Revision == null)
                     {
@@ -140,8 +139,9 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
 
                     return dd_Version_Revision.InnerText.Trim();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    log.Error("Cannot Get firmware version. Unexpected error" + ex.Message);
                 }
             }
             else
@@ -202,8 +202,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     // throw, and the method returns false.
                     uUID_Node.InnerText = uUID_Node.InnerText.Remove(uUID_Node.InnerText.LastIndexOf('-')) + "-" + networkInfoMacAddress.ToLower();
 
-                    this.Save();
-                    return true;
+                    return this.Save();
                 }
                 catch (Exception ex)
                 {

@@ -144,7 +144,12 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     else
                         log.Debug("Cannot load 'psdyn:AlertTable' element.");
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    // The caller reports the failure rather than an incomplete alert list.
+                    log.Error("Failed to get alert list. Unexpected error : " + ex.Message);
+                    throw;
+                }
             }
             else
             {
@@ -230,11 +235,10 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
             string modificationNumber = GetModificationNumber();
             if(IsConnect)           
                 modificationNumber = "0";
-            DeleteTags("psdyn:Status");
-            DeleteTags("psdyn:AlertTable");
-            UpdateStatusAndAlertTags(updateStatus, modificationNumber);
-            // Always returns true, whatever the delete and append steps report.
-            return true;
+            bool deleted = DeleteTags("psdyn:Status");
+            deleted &= DeleteTags("psdyn:AlertTable");
+            // Every step runs; the result is true only when all of them succeeded.
+            return deleted & UpdateStatusAndAlertTags(updateStatus, modificationNumber);
         }
 
         private bool DeleteTags(string TagName)
@@ -361,8 +365,9 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     requestDoc.LoadXml(requestData);
                     // The selected value is unused; the call only tests the request's shape. A
                     // missing node or malformed XML throws and gives false. If the file fails to
-                    // load, the request is not parsed and the method returns true.
+                    // load, the request is not parsed and the method returns false.
                     string stringID = requestDoc.DocumentElement.SelectSingleNode("/*/*[local-name()='AlertTable']/*[local-name()='Alert']/*[local-name()='ProductStatusAlertID']").InnerText;
+                    return true;
                 }
             }
             catch (Exception)
@@ -370,7 +375,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                 log.Debug("Not StatusSimulator request");
                 return false;
             }
-            return true;
+            return false;
         }
 
         public string GetStringID()

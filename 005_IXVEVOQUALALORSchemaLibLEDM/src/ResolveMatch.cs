@@ -77,8 +77,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     // Save Mac Address only when its updated
                     if (isMacAdressChanged)
                     {
-                        Save();
-                        return true;
+                        return Save();
                     }
                 }
                 catch (Exception ex)

@@ -140,6 +140,7 @@ namespace Core.Tests
             device.Connect(ConnectionType.Wired);
             var profile = new DeviceProfile();
             Assert.True(profile.Load(device));
+            Assert.True(profile.IsValid);
             Assert.Equal("IXVEVO Virtual Printer 100", profile.ModelName);
 
             Status status = new ProductStatusDyn(device).GetCurrentStatusDetails();
@@ -160,6 +161,40 @@ namespace Core.Tests
             File.WriteAllText(DeviceFolder + "/IoMgmt/IoConfig.xml", "<io:IoConfig xmlns:io='urn:io' xmlns:dd3='urn:dd3'><io:IoDeviceConfig><dd3:Hostname>x</dd3:Hostname><dd3:DefaultHostname>x</dd3:DefaultHostname></io:IoDeviceConfig></io:IoConfig>");
             Assert.True(new IoConfig(device).UpdateHostName());
             Assert.Contains("<dd3:Hostname>HOST1</dd3:Hostname>", File.ReadAllText(DeviceFolder + "/IoMgmt/IoConfig.xml"));
+        }
+
+        [Fact]
+        public void Adapters_UpdateMarksOnlyTheAdapterInUseAndReportsAFailedSave()
+        {
+            string file = DeviceFolder + "/IoMgmt/Adapters.xml";
+            File.WriteAllText(file, File.ReadAllText(file).Replace("</io:Adapters>",
+                "<io:Adapter><map:ResourceNode><map:ResourceType><io:IoMgmtResourceType>WifiAdapter</io:IoMgmtResourceType></map:ResourceType></map:ResourceNode>" +
+                "<io:HardwareConfig><dd:MacAddress>AABBCCDDEEFF</dd:MacAddress><dd:IsConnected>false</dd:IsConnected></io:HardwareConfig></io:Adapter></io:Adapters>"));
+            CJVirtualDevice device = Device();
+            device.Connect(ConnectionType.Wired);
+            device.NetworkInfo.SetMacAddress("112233445566");
+            var adapters = new Adapters(device);
+
+            Assert.True(adapters.UpdateMacAddressAndConnectionStatus());
+            Assert.Equal("112233445566", adapters.GetMACAddress(ConnectionType.Ethernet));
+            Assert.Equal("AABBCCDDEEFF", adapters.GetMACAddress(ConnectionType.Wifi));
+            Assert.Contains("<dd:IsConnected>false</dd:IsConnected>", File.ReadAllText(file));
+
+            // Another open handle that shares the file only for reading makes the save fail.
+            using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.False(adapters.UpdateMacAddressAndConnectionStatus());
+            }
+        }
+
+        [Fact]
+        public void CalibrationState_AFailedSaveIsReported()
+        {
+            // A folder where the state file belongs makes every save fail.
+            Directory.CreateDirectory(DeviceFolder + "/Calibration/State.xml");
+            var state = new CalibrationState(Device());
+            Assert.False(state.SetCalibrationAction("CalibrationInvalid"));
+            Assert.False(state.SetCalibrationAsValid());
         }
     }
 }

@@ -182,7 +182,7 @@ namespace IXVEVO.QUALALOR.SchemaLib
         /// </summary>
         public DeviceProfile()
         {
-            // The profile stays invalid here; Load never sets IsValid, so it keeps this value.
+            // The profile stays invalid until Load succeeds.
             IsValid = false;
 
             DeviceCategory = string.Empty;
@@ -301,7 +301,8 @@ namespace IXVEVO.QUALALOR.SchemaLib
             // set default custom HTTP header
             ServerProperty = @"gSOAP/2.7";
 
-            // Returns true even when the LEDM values are empty; IsValid is left untouched.
+            // Returns true even when the LEDM values are empty.
+            IsValid = true;
             return true;
         }
     }

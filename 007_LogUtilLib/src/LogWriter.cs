@@ -60,7 +60,7 @@ namespace LogUtilLib
                 // backslashes are stripped because they are not allowed in mutex names.
                 string _mutexName = FullyQualifiedFileName.Replace("\\", "");
 
-                Mutex _mutex = new Mutex(false, _mutexName);
+                using Mutex _mutex = new Mutex(false, _mutexName);
 
                 try
                 {
@@ -118,10 +118,11 @@ namespace LogUtilLib
                             using (var sw = new StreamWriter(SettingStream))
                             {
                                 sw.Write(message);
+                                // Flushed so that Length, read while the stream is still open,
+                                // includes this message.
+                                sw.Flush();
+                                CurrentFileSize = SettingStream.Length;
                             }
-                            // Length is read after the writer is disposed, which flushes the text,
-                            // so it includes this message.
-                            CurrentFileSize = SettingStream.Length;
                             SettingStream.Close();
                             SettingStream.Dispose();
                         }
@@ -136,10 +137,10 @@ namespace LogUtilLib
                     //Check the size here...
                     if (CurrentFileSize >= Settings.Instance.FileSize)
                     {
-                        // Expects a dot in the full path. Example: "log.txt" becomes
-                        // "log_20240305_140709045.txt".
-                        string NewFileName = FullyQualifiedFileName.Substring(0, FullyQualifiedFileName.LastIndexOf('.')) + "_"
-                          + DateTime.Now.ToString("yyyyMMdd_HHmmssfff") + FullyQualifiedFileName.Substring(FullyQualifiedFileName.LastIndexOf('.'));
+                        // Example: "log.txt" becomes "log_20240305_140709045.txt"; a name without an
+                        // extension gets the timestamp at its end.
+                        string NewFileName = Path.Combine(Path.GetDirectoryName(FullyQualifiedFileName), Path.GetFileNameWithoutExtension(FullyQualifiedFileName) + "_"
+                          + DateTime.Now.ToString("yyyyMMdd_HHmmssfff") + Path.GetExtension(FullyQualifiedFileName));
 
                         try
                         {

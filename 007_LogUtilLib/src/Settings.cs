@@ -19,8 +19,11 @@ namespace LogUtilLib
         {
             get
             {
-                if (_instance == null)
-                    _instance = new Settings();
+                lock (_initLock)
+                {
+                    if (_instance == null)
+                        _instance = new Settings();
+                }
                 return _instance;
             }
         }
@@ -28,8 +31,6 @@ namespace LogUtilLib
 
         private Settings()
         {
-            // The lock only guards the loading itself; Instance can still build two objects on
-            // first use from several threads.
             lock (_initLock)
             {
                 Initialize();
@@ -172,11 +173,10 @@ namespace LogUtilLib
 
                 if (value != string.Empty)
                 {
-                    // Text that is not a number throws here, and the exception escapes the
-                    // settings constructor.
-                    int Size = Convert.ToInt32(value);
-                    // Values of 2 or less are ignored and the default of 10 stays.
-                    if (Size > Constants.MINIMUM_LOG_FILE_SIZE)
+                    // Text that is not a number, values out of range and values of 2 or less are
+                    // ignored and the default of 10 stays.
+                    int Size;
+                    if (int.TryParse(value, out Size) && Size > Constants.MINIMUM_LOG_FILE_SIZE)
                         FileSizeInMB = Size;
                 }
             }
@@ -416,9 +416,8 @@ namespace LogUtilLib
         {
             get
             {
-                // Multiplies by 1024 only, so the limit is in kilobytes; e.g. 10 gives 10240
-                // bytes.
-                return Convert.ToInt64(FileSizeInMB) * 1024;
+                // Megabytes to bytes; e.g. 10 gives 10485760 bytes.
+                return Convert.ToInt64(FileSizeInMB) * 1024 * 1024;
             }
         }
 
@@ -511,7 +510,7 @@ namespace LogUtilLib
 
             FileName = string.Empty;
             RecoderFileName = string.Empty;
-            // Applies when FilesizeInMB is absent, empty or 2 or less.
+            // Applies when FilesizeInMB is absent, empty, not a number or 2 or less.
             FileSizeInMB = 10;
 
             IsAllLevelEnabled = false;           

@@ -22,10 +22,12 @@ namespace UtilsLib
         public CJNetworkDetails(string ipOrHostName)
         {
             // An IP literal is used directly. Anything else is resolved through DNS and must yield
-            // an IPv4 address.
+            // an IPv4 address. An IPv6 literal leaves the IPv4 address to be resolved from the host
+            // name below.
             if (IPAddress.TryParse(ipOrHostName, out IPAddress))
             {
-                IPV4Addresss = IPAddress;
+                if (IPAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                    IPV4Addresss = IPAddress;
 
             }
             else

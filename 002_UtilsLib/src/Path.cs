@@ -317,7 +317,7 @@ namespace UtilsLib
         /// Read file at the given path.
         /// </summary>
         /// <param name="filePath">FqFileName.</param>
-        /// <returns>content in the file</returns>
+        /// <returns>content in the file; null when reading an existing file fails</returns>
         public static string GetFileContent(string filePath)
         {
 
@@ -334,7 +334,7 @@ namespace UtilsLib
                     }
                     catch
                     {
-
+                        return null;
                     }
                 }
             }

@@ -123,9 +123,10 @@ namespace UtilsLib.Common
 				{
 					foreach (XmlNode attribute in rootElement.Attributes)
 					{
-						// Skips the default xmlns and the reserved xml prefix, which cannot be
-						// added as names.
-						if (!String.IsNullOrEmpty(attribute.LocalName) &&
+						// Takes only xmlns:prefix declarations, skipping the default xmlns, the
+						// reserved xml prefix and ordinary attributes.
+						if (attribute.Prefix == "xmlns" &&
+							!String.IsNullOrEmpty(attribute.LocalName) &&
 							attribute.LocalName != "xmlns" &&
 							attribute.LocalName != "xml")
 						{

@@ -118,7 +118,8 @@ namespace UtilsLib
         /// <returns>Converted monochrome image in bitmap format</returns>
         public static Bitmap colorToMonochromeConverter(byte[] jobData, string fileName)
         {
-            Bitmap bmp = new Bitmap(new MemoryStream(jobData));
+            MemoryStream stream = new MemoryStream(jobData);
+            Bitmap bmp = new Bitmap(stream);
             Bitmap gbmp = new Bitmap(bmp.Width, bmp.Height); //monochrome image
                                                              // Create a graphics object to draw a monochrome image
             Graphics g = Graphics.FromImage(gbmp);
@@ -141,8 +142,11 @@ namespace UtilsLib
             g.DrawImage(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height),
             0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, ia);
 
-            // Dispose the Graphics object
+            // Dispose the Graphics object and the source image
             g.Dispose();
+            ia.Dispose();
+            bmp.Dispose();
+            stream.Dispose();
 
             return gbmp;
         }
@@ -224,6 +228,10 @@ namespace UtilsLib
                     {
                         File.WriteAllBytes(fname + fileExtnsn, data);
                     }
+                }
+                if (bitmap != null)
+                {
+                    bitmap.Dispose();
                 }
                 IsmonoChrome = false;
                 log.Debug("File saved successfully");

@@ -171,10 +171,9 @@ namespace UtilsLib
 
             log.Debug("TCP Listener Thread started");
 
-            IPAddress ipAddr = System.Net.IPAddress.Parse(this.IPAddress);
-
             try
             {
+                IPAddress ipAddr = System.Net.IPAddress.Parse(this.IPAddress);
                 listener = new TcpListener(ipAddr, this.Port);
                 listener.Start(1000);//Max queue backlog 1000
 
@@ -322,9 +321,12 @@ namespace UtilsLib
            
             if (dataConnectionID != sslState.StateObject.ID)
             {
-                if (sslState.IncompleteDataFound)
+                // A short chunk held back is put in front of the next one and then dropped, so it
+                // is handed on only once; at end of stream there is nothing to join it with.
+                if (sslState.IncompleteDataFound && bytes > 0)
                 {
                     sslState.StateObject.buffer = Combine(Convert.ToSubArray(sslState.sslBuffer, 0, sslState.sslBuffer.Length), Convert.ToSubArray(sslState.StateObject.buffer, 0, bytes));
+                    sslState.sslBuffer = new byte[0];
                     sslState.IncompleteDataFound = false;
                     bytes = sslState.StateObject.buffer.Length;
                 }
@@ -354,7 +356,8 @@ namespace UtilsLib
                     
                     log.Debug("Received data length: " + bytes.ToString());
 
-                    if (bytes > 0)
+                    // A chunk held back as incomplete waits for the next read.
+                    if (!sslState.IncompleteDataFound)
                     {
                         log.Debug("IPP Message processing started.");
                         ProcessMessage(state.ID, Convert.ToSubArray(sslState.StateObject.buffer, 0, bytes), bytes, out responseArray, out responselength, out isUniCastExempt);
@@ -390,6 +393,10 @@ namespace UtilsLib
                 if (ex.InnerException != null)
                     log.Debug("Error : " + ex.InnerException.Message);
                 log.Debug("Authentication failed - closing the connection.");
+                if (sslStream != null)
+                    sslStream.Close();
+                if (handler != null)
+                    handler.Close();
                 return;
             }
             if (responselength > 0)

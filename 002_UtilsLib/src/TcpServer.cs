@@ -114,12 +114,10 @@ namespace UtilsLib
 			ILog logger = new LogManager(System.Reflection.MethodBase.GetCurrentMethod());
 			logger.Debug("TCP Listener Thread started");
 
-			// Parse throws on a malformed address outside the try, ending the thread before
-			// anything listens.
-			IPAddress serverIP = System.Net.IPAddress.Parse(IPAddress);
-
 			try
 			{
+				// A malformed address throws here and is logged below, ending only this thread.
+				IPAddress serverIP = System.Net.IPAddress.Parse(IPAddress);
 				listener = new TcpListener(serverIP, Port);
 				// Backlog of 1000 pending connections.
 				listener.Start(1000);
@@ -225,6 +223,7 @@ namespace UtilsLib
 			catch (Exception ex)
 			{
 				logger.Error("Network Stream read failed. Unexpected error " + ex.Message);
+				client.Close();
 				return;
 			}
 

@@ -72,9 +72,11 @@ namespace UtilsLib
 		/// </summary>
 		public static void Wait()
 		{
-			EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
-				EventExitAgents);
-			ExitCollectorEvent.WaitOne();
+			using (EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
+				EventExitAgents))
+			{
+				ExitCollectorEvent.WaitOne();
+			}
 		}
 
 		/// <summary>
@@ -82,23 +84,29 @@ namespace UtilsLib
 		/// </summary>
 		public static void Exit()
 		{
-			EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
-				EventExitAgents);
-			ExitCollectorEvent.Set();
+			using (EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
+				EventExitAgents))
+			{
+				ExitCollectorEvent.Set();
+			}
 		}
 
 		public static void SignalStarted()
 		{
-			EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
-				EventAgentsStarted);
-			ExitCollectorEvent.Set();
+			using (EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
+				EventAgentsStarted))
+			{
+				ExitCollectorEvent.Set();
+			}
 		}
 
 		public static void SignalSuccess()
 		{
-			EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
-				EventAgentsSuccess);
-			ExitCollectorEvent.Set();
+			using (EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
+				EventAgentsSuccess))
+			{
+				ExitCollectorEvent.Set();
+			}
 		}
 
 

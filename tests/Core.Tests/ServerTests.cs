@@ -51,6 +51,7 @@ namespace Core.Tests
         private class RecordingSslServer : SSLServer
         {
             public readonly List<byte> Received = new List<byte>();
+            public bool Fail;
 
             public RecordingSslServer(int port) : base("127.0.0.1", port) { }
 
@@ -58,6 +59,8 @@ namespace Core.Tests
             {
                 lock (Received)
                     Received.AddRange(recievedData.Take(length));
+                if (Fail)
+                    throw new InvalidOperationException("processing failed");
                 responseData = null;
                 responseLength = 0;
                 isUnicastEx = true;
@@ -169,6 +172,19 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void TcpServer_WithAMalformedAddressLogsTheFailureOfItsListener()
+        {
+            string logFile = Path.Combine(Path.GetTempPath(), "CoreTests.log");
+            Func<int> failures = () => !File.Exists(logFile) ? 0 : File.ReadAllLines(logFile).Count(line => line.Contains("TCP Listener Thread Unexpected Error : System.FormatException"));
+            int before = failures();
+            var server = new EchoTcpServer("not an address", 47633);
+            server.Start();
+            Thread.Sleep(500);
+            server.Stop();
+            Assert.Equal(before + 1, failures());
+        }
+
+        [Fact]
         public void UdpServer_AnswersTheSenderAndTwoServersBothAnswer()
         {
             var newSocket = new EchoUdpServer(47634, false);
@@ -267,6 +283,47 @@ namespace Core.Tests
                     Assert.True(ServerCloses(client.Client));
                     Assert.Empty(server.Received);
                 }
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void SSLServer_ClosesAConnectionWhenProcessingFails()
+        {
+            RecordingSslServer server = StartSslServer(47641);
+            server.Fail = true;
+            try
+            {
+                using (var client = new TcpClient())
+                using (SslStream ssl = ConnectTls(client, 47641))
+                {
+                    ssl.Write(new byte[64]);
+                    ssl.Flush();
+                    Assert.True(ServerCloses(client.Client));
+                }
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void SSLServer_JoinsAShortReadWithTheNextOneWithoutRepeatingIt()
+        {
+            RecordingSslServer server = StartSslServer(47640);
+            try
+            {
+                byte[] sent = Encoding.ASCII.GetBytes("POST /ipp/print HTTP/1.1\r\nContent-Length: 0\r\n\r\n");
+                using (var client = new TcpClient())
+                using (SslStream ssl = ConnectTls(client, 47640))
+                {
+                    ssl.Write(sent, 0, 10);
+                    ssl.Flush();
+                    Thread.Sleep(300);
+                    ssl.Write(sent, 10, sent.Length - 10);
+                    ssl.Flush();
+                    Thread.Sleep(500);
+                }
+                lock (server.Received)
+                    Assert.Equal(sent, server.Received.ToArray());
             }
             finally { server.Stop(); }
         }

@@ -10,10 +10,12 @@ namespace VdfUtilsLib
         public static List<Dictionary<string, string>> FilteredDeviceDictionaryList;
         public static Dictionary<string, string> SelectedDevice;
         /// <summary>
-        /// Copies the first device entry; an empty list leaves SelectedDevice unchanged.
+        /// Copies the first device entry; an empty list or no metadata file leaves SelectedDevice
+        /// null.
         /// </summary>
         public static void getSelectedDevice(string MetadataFolder)
         {
+            SelectedDevice = null;
             GetDevicesMetadata(MetadataFolder);
             if (FilteredDeviceDictionaryList != null)
             {
@@ -28,6 +30,8 @@ namespace VdfUtilsLib
         public static void GetDevicesMetadata(string MetadataFolder)
         {
             string strFilePath = Path.Combine(MetadataFolder, "MetaData.xml");
+            // A folder without the file leaves no list from an earlier folder behind.
+            FilteredDeviceDictionaryList = null;
             if (File.Exists(strFilePath))
             {
                 Dictionary<string, string> DeviceDictionary = new Dictionary<string, string>();
@@ -49,7 +53,6 @@ namespace VdfUtilsLib
                     }
                 }
 
-                // Replaced only when the file exists; otherwise the earlier list is kept.
                 FilteredDeviceDictionaryList = DeviceDictionaryList;
             }
         }

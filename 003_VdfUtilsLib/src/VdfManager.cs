@@ -41,8 +41,8 @@ namespace VdfUtilsLib
         public static VirtualDeviceInfo GetVirtualDeviceInfo(string MetaDataFolder)
         {
             VirtualDeviceInfo Info = null;
-            // Results come back through static fields, so a previous call's SelectedDevice stays
-            // when the new folder has no metadata file.
+            // Results come back through static fields; SelectedDevice is null when the folder has
+            // no metadata file.
             CJDevicesMetadata.getSelectedDevice(MetaDataFolder);
             if (CJDevicesMetadata.SelectedDevice != null)
             {

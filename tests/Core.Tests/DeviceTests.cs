@@ -106,6 +106,15 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void VdfManager_AFolderWithoutMetaDataGivesNoDevice()
+        {
+            Assert.NotNull(VdfManager.GetVirtualDeviceInfo(vdf));
+            string other = CopySample();
+            File.Delete(other + "/MetaData.xml");
+            Assert.Null(VdfManager.GetVirtualDeviceInfo(other));
+        }
+
+        [Fact]
         public void RemoteUtils_GetHostName_AnAddressWithoutReverseRecordKeepsTheAddress()
         {
             // A link-local client address has no reverse DNS record.

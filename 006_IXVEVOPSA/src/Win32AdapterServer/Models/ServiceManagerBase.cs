@@ -101,6 +101,9 @@ namespace IXVEVO.PSA.Win32AdapterServer.Models
                 // Start the process
                 using (Process process = Process.Start(processStartInfo))
                 {
+                    // The redirected output is drained so that a full pipe cannot block the child.
+                    process.StandardOutput.ReadToEnd();
+
                     // Wait for the process to finish
                     process.WaitForExit();
 

@@ -22,7 +22,7 @@ namespace System.Management.Automation
     /// One command with its parameters, run by Invoke. A script is taken as one command written
     /// without parameters.
     /// </summary>
-    public sealed class PowerShell
+    public sealed class PowerShell : IDisposable
     {
         private string command;
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -32,6 +32,11 @@ namespace System.Management.Automation
         public PSDataStreams Streams { get; } = new PSDataStreams();
 
         public bool HadErrors => Streams.Error.Count > 0;
+
+        /// <summary>
+        /// The stand-in holds no runspace, so there is nothing to release.
+        /// </summary>
+        public void Dispose() { }
 
         public PowerShell AddScript(string script) => AddCommand(script.Trim());
 

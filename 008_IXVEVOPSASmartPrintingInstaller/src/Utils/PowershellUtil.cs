@@ -31,7 +31,8 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
         /// </summary>
         public static IEnumerable<InstalledPSAInfo> GetInstalledApps()
         {
-            var results = PowerShell.Create()
+            using var listCommand = PowerShell.Create();
+            var results = listCommand
                                 .AddScript("Get-AppxPackage")
                                 .Invoke();
             if (results != null)
@@ -54,7 +55,7 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
                         info.FamilyName = r.PackageFamilyName;
                         string fullName = r.PackageFullName;
 
-                        var ps = PowerShell.Create();
+                        using var ps = PowerShell.Create();
                         ps.AddCommand("Get-AppxPackageManifest")
                             .AddParameter("package", fullName);
                         var manifestResults = ps.Invoke();
@@ -113,7 +114,7 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
             bool result = false;
             try
             {
-                var addPrinterCommand = PowerShell.Create()
+                using var addPrinterCommand = PowerShell.Create()
                         .AddCommand("Add-Printer")
                         .AddParameter("IppURL", "127.0.0.1");
 

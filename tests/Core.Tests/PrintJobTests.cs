@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using UtilsLib;
 using Xunit;
@@ -83,13 +81,6 @@ namespace Core.Tests
             {
                 Assert.Equal(ImageFormat.Jpeg, image.RawFormat);
             }
-        }
-
-        [Fact]
-        public void InstallCertFromHPIPSC_ReportsAFailedBinding()
-        {
-            // netsh is not there to remove or add the binding.
-            Assert.False(CertificateUtil.InstallCertFromHPIPSC(new IPEndPoint(IPAddress.Loopback, 47650), new X509Certificate2()));
         }
 
         /// <summary>

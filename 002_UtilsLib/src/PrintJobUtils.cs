@@ -261,13 +261,21 @@ namespace UtilsLib
                 Regex sizeLine = new Regex("\\G\r\n(?<binaryText>[0-9a-fA-F]{1,7})\r\n(?:\r\n\\z)?");
                 List<Match> sizeLines = new List<Match>();
                 int bestOverrun = int.MaxValue;
+                // A run from a size line already walked is the tail of an earlier run and ends
+                // where it does, so it is not walked again.
+                HashSet<int> walked = new HashSet<int>();
                 for (int first = text.IndexOf("\r\n"); first >= 0 && bestOverrun > 0; first = text.IndexOf("\r\n", first + 1))
                 {
+                    if (walked.Contains(first))
+                    {
+                        continue;
+                    }
                     List<Match> run = new List<Match>();
                     int at = first;
                     for (Match match; at < text.Length && (match = sizeLine.Match(text, at)).Success; at = match.Index + match.Length + System.Convert.ToInt32(match.Groups["binaryText"].Value, 16))
                     {
                         run.Add(match);
+                        walked.Add(match.Index);
                     }
                     if (run.Count > 0 && at >= text.Length && at - text.Length < bestOverrun)
                     {
@@ -275,11 +283,15 @@ namespace UtilsLib
                         bestOverrun = at - text.Length;
                     }
                 }
-                var strTemp = new System.Text.StringBuilder(text);
-                for (int i = sizeLines.Count - 1; i >= 0; i--)
+                // The text between the size lines is copied once, in order.
+                var strTemp = new System.Text.StringBuilder(text.Length);
+                int kept = 0;
+                foreach (Match line in sizeLines)
                 {
-                    strTemp.Remove(sizeLines[i].Index, sizeLines[i].Length);
+                    strTemp.Append(text, kept, line.Index - kept);
+                    kept = line.Index + line.Length;
                 }
+                strTemp.Append(text, kept, text.Length - kept);
 
                 data = encoding.GetBytes(strTemp.ToString());
                 log.Debug("Replaced chunk size successfully");

@@ -134,14 +134,14 @@ namespace Core.Tests
         [Fact]
         public void TcpServer_RepliesToOverlappingRequestsEachWithItsOwnHeader()
         {
-            var server = new EchoTcpServer("127.0.0.1", 47631);
+            var server = new EchoTcpServer("127.0.0.1", 47731);
             server.Start();
             Thread.Sleep(300);
             try
             {
                 var requests = new[] { "first", "second" }.Select(text => Task.Run(() =>
                 {
-                    using (var client = new TcpClient("127.0.0.1", 47631))
+                    using (var client = new TcpClient("127.0.0.1", 47731))
                     {
                         client.GetStream().Write(Encoding.ASCII.GetBytes(text), 0, text.Length);
                         return new StreamReader(client.GetStream()).ReadToEnd();
@@ -157,12 +157,12 @@ namespace Core.Tests
         [Fact]
         public void TcpServer_ClosesAConnectionTheClientEnded()
         {
-            var server = new EchoTcpServer("127.0.0.1", 47632);
+            var server = new EchoTcpServer("127.0.0.1", 47732);
             server.Start();
             Thread.Sleep(300);
             try
             {
-                using (var client = new TcpClient("127.0.0.1", 47632))
+                using (var client = new TcpClient("127.0.0.1", 47732))
                 {
                     client.Client.Shutdown(SocketShutdown.Send);
                     Assert.True(ServerCloses(client.Client));
@@ -177,7 +177,7 @@ namespace Core.Tests
             string logFile = Path.Combine(Path.GetTempPath(), "CoreTests.log");
             Func<int> failures = () => !File.Exists(logFile) ? 0 : File.ReadAllLines(logFile).Count(line => line.Contains("TCP Listener Thread Unexpected Error : System.FormatException"));
             int before = failures();
-            var server = new EchoTcpServer("not an address", 47633);
+            var server = new EchoTcpServer("not an address", 47733);
             server.Start();
             Thread.Sleep(500);
             server.Stop();
@@ -187,15 +187,15 @@ namespace Core.Tests
         [Fact]
         public void UdpServer_AnswersTheSenderAndTwoServersBothAnswer()
         {
-            var newSocket = new EchoUdpServer(47634, false);
-            var sameSocket = new EchoUdpServer(47635, true);
+            var newSocket = new EchoUdpServer(47734, false);
+            var sameSocket = new EchoUdpServer(47735, true);
             newSocket.Start();
             sameSocket.Start();
             try
             {
-                Assert.Equal("one", AskUdp(47634, "one"));
-                Assert.Equal("two", AskUdp(47635, "two"));
-                Assert.Equal("three", AskUdp(47634, "three"));
+                Assert.Equal("one", AskUdp(47734, "one"));
+                Assert.Equal("two", AskUdp(47735, "two"));
+                Assert.Equal("three", AskUdp(47734, "three"));
             }
             finally
             {
@@ -207,15 +207,15 @@ namespace Core.Tests
         [Fact]
         public void UdpServer_StopClosesThePort()
         {
-            var server = new EchoUdpServer(47636, true);
+            var server = new EchoUdpServer(47736, true);
             server.Start();
-            Assert.Equal("ping", AskUdp(47636, "ping"));
+            Assert.Equal("ping", AskUdp(47736, "ping"));
             server.Stop();
 
             using (var client = new UdpClient())
             {
                 client.Client.ReceiveTimeout = 2000;
-                client.Connect(IPAddress.Loopback, 47636);
+                client.Connect(IPAddress.Loopback, 47736);
                 client.Send(new byte[1], 1);
                 var from = new IPEndPoint(IPAddress.Any, 0);
                 var ex = Assert.Throws<SocketException>(() => client.Receive(ref from));
@@ -227,7 +227,7 @@ namespace Core.Tests
         public void CJTCPClient_ReleasesEachResponseSoRepeatedRequestsSucceed()
         {
             var http = new HttpListener();
-            http.Prefixes.Add("http://127.0.0.1:47637/");
+            http.Prefixes.Add("http://127.0.0.1:47737/");
             http.Start();
             var serving = Task.Run(() =>
             {
@@ -245,10 +245,10 @@ namespace Core.Tests
                     catch (ObjectDisposedException) { }
                 }
             });
-            ServicePointManager.FindServicePoint(new Uri("http://127.0.0.1:47637/")).ConnectionLimit = 1;
+            ServicePointManager.FindServicePoint(new Uri("http://127.0.0.1:47737/")).ConnectionLimit = 1;
             try
             {
-                var client = new DeviceClient(47637);
+                var client = new DeviceClient(47737);
                 var requests = Task.Run(() => Enumerable.Range(0, 3).All(i => client.GetStatus()));
                 Assert.True(requests.Wait(10000) && requests.Result);
             }
@@ -258,10 +258,10 @@ namespace Core.Tests
         [Fact]
         public void SSLServer_ClosesAConnectionWhoseHandshakeFails()
         {
-            RecordingSslServer server = StartSslServer(47638);
+            RecordingSslServer server = StartSslServer(47738);
             try
             {
-                using (var client = new TcpClient("127.0.0.1", 47638))
+                using (var client = new TcpClient("127.0.0.1", 47738))
                 {
                     client.GetStream().Write(Encoding.ASCII.GetBytes("GET / HTTP/1.1\r\n\r\n"), 0, 18);
                     Assert.True(ServerCloses(client.Client));
@@ -273,11 +273,11 @@ namespace Core.Tests
         [Fact]
         public void SSLServer_ClosesAConnectionWhoseReadFails()
         {
-            RecordingSslServer server = StartSslServer(47639);
+            RecordingSslServer server = StartSslServer(47739);
             try
             {
                 using (var client = new TcpClient())
-                using (ConnectTls(client, 47639))
+                using (ConnectTls(client, 47739))
                 {
                     client.GetStream().Write(Encoding.ASCII.GetBytes("plain text, not a TLS record"), 0, 28);
                     Assert.True(ServerCloses(client.Client));
@@ -290,12 +290,12 @@ namespace Core.Tests
         [Fact]
         public void SSLServer_ClosesAConnectionWhenProcessingFails()
         {
-            RecordingSslServer server = StartSslServer(47641);
+            RecordingSslServer server = StartSslServer(47741);
             server.Fail = true;
             try
             {
                 using (var client = new TcpClient())
-                using (SslStream ssl = ConnectTls(client, 47641))
+                using (SslStream ssl = ConnectTls(client, 47741))
                 {
                     ssl.Write(new byte[64]);
                     ssl.Flush();
@@ -308,12 +308,12 @@ namespace Core.Tests
         [Fact]
         public void SSLServer_JoinsAShortReadWithTheNextOneWithoutRepeatingIt()
         {
-            RecordingSslServer server = StartSslServer(47640);
+            RecordingSslServer server = StartSslServer(47740);
             try
             {
                 byte[] sent = Encoding.ASCII.GetBytes("POST /ipp/print HTTP/1.1\r\nContent-Length: 0\r\n\r\n");
                 using (var client = new TcpClient())
-                using (SslStream ssl = ConnectTls(client, 47640))
+                using (SslStream ssl = ConnectTls(client, 47740))
                 {
                     ssl.Write(sent, 0, 10);
                     ssl.Flush();

@@ -137,25 +137,34 @@ namespace IPPLib.Tests
             }
         }
 
+        /// <summary>
+        /// Hands a request to ProcessMessage as its server does, without binding port 631, which
+        /// the service tests use.
+        /// </summary>
+        private class UnboundListener : IPPListener
+        {
+            public UnboundListener(CJVirtualDevice device) : base(device) { }
+
+            public int ReplyLength(byte[] request)
+            {
+                ProcessMessage("test", request, request.Length, out _, out int length, out _);
+                return length;
+            }
+        }
+
         [Fact]
         public void IppListenerOnPort631_DeviceWithOnlyIpps_RefusesAPlainRequest()
         {
             Constants.PRINT_SUPPORTED_PROTOCOL supported = IPPListener.printSupportedProtocol;
-            var listener = new IPPListener(device);
-            // As read from PrintSettings.xml with IPPSupport disabled and IPPSSupport enabled.
-            IPPListener.printSupportedProtocol = Constants.PRINT_SUPPORTED_PROTOCOL.IPPS_SUPPORT;
-            listener.Register();
+            var listener = new UnboundListener(device);
             try
             {
-                using (TcpClient client = Post(Constants.IppPort, GetPrinterAttributesRequest(new byte[] { 1, 1 }, "printer-state")))
-                {
-                    // A refused request gets no reply, and the connection is left open.
-                    Assert.False(client.Client.Poll(2000000, SelectMode.SelectRead));
-                }
+                // As read from PrintSettings.xml with IPPSupport disabled and IPPSSupport enabled.
+                IPPListener.printSupportedProtocol = Constants.PRINT_SUPPORTED_PROTOCOL.IPPS_SUPPORT;
+                Assert.Equal(0, listener.ReplyLength(HttpPost(GetPrinterAttributesRequest(new byte[] { 1, 1 }, "printer-state"))));
             }
             finally
             {
-                listener.Unregister();
                 IPPListener.printSupportedProtocol = supported;
             }
         }
@@ -185,10 +194,15 @@ namespace IPPLib.Tests
         private static TcpClient Post(int port, byte[] ipp)
         {
             TcpClient client = Connect(port);
-            byte[] request = Encoding.ASCII.GetBytes("POST /ipp/print HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: application/ipp\r\nContent-Length: " + ipp.Length + "\r\n\r\n")
-                .Concat(ipp).ToArray();
+            byte[] request = HttpPost(ipp);
             client.GetStream().Write(request, 0, request.Length);
             return client;
+        }
+
+        private static byte[] HttpPost(byte[] ipp)
+        {
+            return Encoding.ASCII.GetBytes("POST /ipp/print HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: application/ipp\r\nContent-Length: " + ipp.Length + "\r\n\r\n")
+                .Concat(ipp).ToArray();
         }
 
         private static byte[] ReadToEnd(TcpClient client)

@@ -113,18 +113,18 @@ namespace LogUtilLib
 
                     try
                     {
-                        using (FileStream SettingStream = new FileStream(FullyQualifiedFileName, FileMode.Append, FileAccess.Write))
+                        using (FileStream LogFileStream = new FileStream(FullyQualifiedFileName, FileMode.Append, FileAccess.Write))
                         {
-                            using (var sw = new StreamWriter(SettingStream))
+                            using (var sw = new StreamWriter(LogFileStream))
                             {
                                 sw.Write(message);
                                 // Flushed so that Length, read while the stream is still open,
                                 // includes this message.
                                 sw.Flush();
-                                CurrentFileSize = SettingStream.Length;
+                                CurrentFileSize = LogFileStream.Length;
                             }
-                            SettingStream.Close();
-                            SettingStream.Dispose();
+                            LogFileStream.Close();
+                            LogFileStream.Dispose();
                         }
 
 

@@ -182,11 +182,11 @@ namespace LogUtilLib
             WriteLogMessage(Common.Level.ALL, message);
         }
 
-        private void WriteLogMessage(string logFrom, string Message)
+        private void WriteLogMessage(string level, string Message)
         {
             // Produces " {ERROR} " and so on; ALL is written as " {ALL} ".
-            logFrom = logFrom.Trim().ToUpper();
-            logFrom = " {" + logFrom + "} ";
+            level = level.Trim().ToUpper();
+            level = " {" + level + "} ";
 
             //[Namespace][Class]
             string NamespaceClass = ApplicationName + Namespace + ClassName + "" + FunctionName;
@@ -199,7 +199,7 @@ namespace LogUtilLib
                 NamespaceClass = "[" + NamespaceClass + "]";
             }
 
-            LogWriter.Instance.Write(Date + NamespaceClass + logFrom + Message.Trim() + Environment.NewLine, Settings.Instance.FileName);
+            LogWriter.Instance.Write(Date + NamespaceClass + level + Message.Trim() + Environment.NewLine, Settings.Instance.FileName);
         }
 
 

@@ -281,7 +281,7 @@ namespace IXVEVO.QUALALOR.SchemaLib
 
             NetAdapterType = cjvDevice.NetworkInfo.NetAdapterType;
 
-            IPv6AddressList = cjvDevice.NetworkInfo.Pv6AddressList;
+            IPv6AddressList = cjvDevice.NetworkInfo.IPv6AddressList;
 
             // Get information from or update values into LEDM files
             ProductConfigDyn productConfigDyn = new ProductConfigDyn(cjvDevice);

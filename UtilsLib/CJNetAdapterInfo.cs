@@ -47,7 +47,7 @@ namespace UtilsLib
         /// </summary>
         public System.Collections.Generic.List<IPAddress> IPv6AddressList
         {
-            get { return AdapterInformation.Pv6AddressList; }
+            get { return AdapterInformation.IPv6AddressList; }
         }
 
         #endregion

@@ -24,7 +24,7 @@ namespace UtilsLib
 
         public string HostName { get; private set; }
 
-        public List<IPAddress> Pv6AddressList { get; private set; }
+        public List<IPAddress> IPv6AddressList { get; private set; }
 
         public string NetworkInterfaceId { get; private set; }
 
@@ -77,7 +77,7 @@ namespace UtilsLib
             NetAdapterType = isWireless ? AdapterType.WifiEmbedded : AdapterType.Ethernet;
 
             IPInterfaceProperties properties = nic.GetIPProperties();
-            Pv6AddressList = properties.UnicastAddresses
+            IPv6AddressList = properties.UnicastAddresses
                 .Where(address => address.Address.AddressFamily == AddressFamily.InterNetworkV6)
                 .Select(address => address.Address).ToList();
             NetworkInterfaceId = nic.Id ?? string.Empty;

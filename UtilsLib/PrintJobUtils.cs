@@ -54,16 +54,16 @@ namespace UtilsLib
 
         public static void ProcessMonochrome(byte[] data)
         {
-            string Data_1 = System.Text.Encoding.UTF8.GetString(data);
-            if (Data_1.Contains("monochrome"))
+            string dataText = System.Text.Encoding.UTF8.GetString(data);
+            if (dataText.Contains("monochrome"))
             {
                 IsmonoChrome = true;
             }
         }
         public static void IsCompression(byte[] data)
         {
-            string Data_1 = System.Text.Encoding.UTF8.GetString(data);
-            if (Data_1.Contains("compression") && Data_1.Contains("gzip"))
+            string dataText = System.Text.Encoding.UTF8.GetString(data);
+            if (dataText.Contains("compression") && dataText.Contains("gzip"))
             {
                 IsCompressedGzip = true;
             }
@@ -122,7 +122,7 @@ namespace UtilsLib
             Bitmap bmp = new Bitmap(stream);
             Bitmap gbmp = new Bitmap(bmp.Width, bmp.Height); //monochrome image
                                                              // Create a graphics object to draw a monochrome image
-            Graphics g = Graphics.FromImage(gbmp);
+            Graphics graphics = Graphics.FromImage(gbmp);
 
             // Create color matrix object 
             ColorMatrix cm = new ColorMatrix(new float[][]
@@ -139,11 +139,11 @@ namespace UtilsLib
             ia.SetColorMatrix(cm);
 
             // Draw monochrome JPEG blackandWhite image
-            g.DrawImage(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height),
+            graphics.DrawImage(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height),
             0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, ia);
 
             // Dispose the Graphics object and the source image
-            g.Dispose();
+            graphics.Dispose();
             ia.Dispose();
             bmp.Dispose();
             stream.Dispose();
@@ -173,10 +173,10 @@ namespace UtilsLib
                         {
                             using (GZipStream gsDecompressnew = new GZipStream(createdMemoryStream, CompressionMode.Decompress))
                             {
-                                using (MemoryStream msaNewOne = new MemoryStream())
+                                using (MemoryStream decompressedStream = new MemoryStream())
                                 {
-                                    gsDecompressnew.CopyTo(msaNewOne);
-                                    data = msaNewOne.ToArray();
+                                    gsDecompressnew.CopyTo(decompressedStream);
+                                    data = decompressedStream.ToArray();
                                 }
                             }
                         }
@@ -252,7 +252,7 @@ namespace UtilsLib
             try
             {
                 var encoding = System.Text.Encoding.GetEncoding("iso-8859-1");
-                string text = encoding.GetString(_printJobData);
+                string jobText = encoding.GetString(_printJobData);
                 // A chunk is its size in hex, CRLF, that many bytes, CRLF; the zero size and a CRLF
                 // end the data. The data starts inside the first chunk and may be cut after the
                 // format's end marker, so the size lines are the first run in which each chunk ends
@@ -264,7 +264,7 @@ namespace UtilsLib
                 // A run from a size line already walked is the tail of an earlier run and ends
                 // where it does, so it is not walked again.
                 HashSet<int> walked = new HashSet<int>();
-                for (int first = text.IndexOf("\r\n"); first >= 0 && bestOverrun > 0; first = text.IndexOf("\r\n", first + 1))
+                for (int first = jobText.IndexOf("\r\n"); first >= 0 && bestOverrun > 0; first = jobText.IndexOf("\r\n", first + 1))
                 {
                     if (walked.Contains(first))
                     {
@@ -272,28 +272,28 @@ namespace UtilsLib
                     }
                     List<Match> run = new List<Match>();
                     int at = first;
-                    for (Match match; at < text.Length && (match = sizeLine.Match(text, at)).Success; at = match.Index + match.Length + System.Convert.ToInt32(match.Groups["binaryText"].Value, 16))
+                    for (Match match; at < jobText.Length && (match = sizeLine.Match(jobText, at)).Success; at = match.Index + match.Length + System.Convert.ToInt32(match.Groups["binaryText"].Value, 16))
                     {
                         run.Add(match);
                         walked.Add(match.Index);
                     }
-                    if (run.Count > 0 && at >= text.Length && at - text.Length < bestOverrun)
+                    if (run.Count > 0 && at >= jobText.Length && at - jobText.Length < bestOverrun)
                     {
                         sizeLines = run;
-                        bestOverrun = at - text.Length;
+                        bestOverrun = at - jobText.Length;
                     }
                 }
                 // The text between the size lines is copied once, in order.
-                var strTemp = new System.Text.StringBuilder(text.Length);
+                var unchunkedText = new System.Text.StringBuilder(jobText.Length);
                 int kept = 0;
                 foreach (Match line in sizeLines)
                 {
-                    strTemp.Append(text, kept, line.Index - kept);
+                    unchunkedText.Append(jobText, kept, line.Index - kept);
                     kept = line.Index + line.Length;
                 }
-                strTemp.Append(text, kept, text.Length - kept);
+                unchunkedText.Append(jobText, kept, jobText.Length - kept);
 
-                data = encoding.GetBytes(strTemp.ToString());
+                data = encoding.GetBytes(unchunkedText.ToString());
                 log.Debug("Replaced chunk size successfully");
             }
             catch (Exception ex)
@@ -350,10 +350,10 @@ namespace UtilsLib
             TimeSpan ts;
             try
             {
-                using (PerformanceCounter u = new PerformanceCounter("System", "System Up Time"))
+                using (PerformanceCounter upTimeCounter = new PerformanceCounter("System", "System Up Time"))
                 {
-                    u.NextValue();   //Call this an extra time before reading its value
-                    ts = TimeSpan.FromSeconds(u.NextValue());
+                    upTimeCounter.NextValue();   //Call this an extra time before reading its value
+                    ts = TimeSpan.FromSeconds(upTimeCounter.NextValue());
                     return (int)ts.TotalSeconds;
                 }
             }

@@ -187,8 +187,7 @@ namespace UtilsLib
                         {
                             // The try/catch skips a header that AddProperty rejects, such as one
                             // with a null value.
-                            string eachHeadKeyValue = eachHeadKey;
-                            responseHeader.AddProperty(eachHeadKeyValue, webResponse.Headers[eachHeadKeyValue]);
+                            responseHeader.AddProperty(eachHeadKey, webResponse.Headers[eachHeadKey]);
                         }
                         catch { }
                     }

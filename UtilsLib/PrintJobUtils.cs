@@ -43,8 +43,7 @@ namespace UtilsLib
                 CreateJobID(printJobDir);
                 jobFilename = string.Format("Job{0:0000}", PrintJobManager.Jobid);
             }
-            string printJobFilename = printJobDir + jobFilename;
-            return printJobFilename;
+            return printJobDir + jobFilename;
         }
 
         public string GetCurrentJobID()
@@ -209,8 +208,7 @@ namespace UtilsLib
                     {
                         if (bitmap != null)
                         {
-                            string name = fname + "_Copy" + index.ToString() + fileExtnsn;
-                            bitmap.Save(name, ImageFormat.Jpeg);
+                            bitmap.Save(fname + "_Copy" + index.ToString() + fileExtnsn, ImageFormat.Jpeg);
                         }
                         else
                         {
@@ -347,14 +345,12 @@ namespace UtilsLib
 
         public static int GetCurrentUpTime()
         {
-            TimeSpan ts;
             try
             {
                 using (PerformanceCounter upTimeCounter = new PerformanceCounter("System", "System Up Time"))
                 {
                     upTimeCounter.NextValue();   //Call this an extra time before reading its value
-                    ts = TimeSpan.FromSeconds(upTimeCounter.NextValue());
-                    return (int)ts.TotalSeconds;
+                    return (int)TimeSpan.FromSeconds(upTimeCounter.NextValue()).TotalSeconds;
                 }
             }
             catch

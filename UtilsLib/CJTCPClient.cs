@@ -21,7 +21,7 @@ namespace UtilsLib
         /// Static, so all instances and subclasses send one request at a time, each holding the
         /// lock through the wait and the response read.
         /// </summary>
-        private static readonly object FileAccessLock = new object();
+        private static readonly object SendLock = new object();
 
         #endregion
 
@@ -95,7 +95,7 @@ namespace UtilsLib
         protected bool Send(EnumCJWebRequestType requestType, string contentType, Dictionary<string, string> requestHeaders, EnumCJRecorderProtocolType protocolType, string absoluteURI, byte[] data, int dataSize, int sleepTime = 0)
         {
             bool results = false;
-            lock (CJTCPClient.FileAccessLock)
+            lock (CJTCPClient.SendLock)
             {
                 if (string.IsNullOrEmpty(contentType))
                 {

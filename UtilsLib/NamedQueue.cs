@@ -17,12 +17,12 @@ namespace UtilsLib
                 return Selectedqueue.Count;
             }
         }
-        private static readonly object FileAccessLock = new object();
+        private static readonly object QueueLock = new object();
 
         public NamedQueue(string queueName)
         {
             Queuename = queueName.Trim().ToUpper();
-            lock (FileAccessLock)
+            lock (QueueLock)
             {
                 if (!queueList.ContainsKey(Queuename))
                 {
@@ -34,7 +34,7 @@ namespace UtilsLib
 
         public int Read(ref byte[] buffer, int count, bool isAppend = false)
         {
-            lock (FileAccessLock)
+            lock (QueueLock)
             {
                 try
                 {
@@ -73,7 +73,7 @@ namespace UtilsLib
         }
         public int Write(byte[] buffer, int offset, int count)
         {
-            lock (FileAccessLock)
+            lock (QueueLock)
             {
                 int totalBytesWritten = 0;
                 try

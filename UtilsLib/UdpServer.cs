@@ -45,7 +45,7 @@ namespace UtilsLib
 
 		private int Port { get; set; }
 
-		private static readonly object FileAccessLock = new object();
+		private static readonly object MessageLock = new object();
 
 		public UdpServer(string ipaddress, int port)
 		{
@@ -225,7 +225,7 @@ namespace UtilsLib
 				// The lock is static, so handling of one datagram never overlaps another in any
 				// UdpServer in the process; it is taken after the receive so a server waiting for
 				// a datagram does not block the others.
-				lock (FileAccessLock)
+				lock (MessageLock)
 				{
 					byte[] responseData = null;
 					int responseLength = 0;

@@ -93,19 +93,19 @@ namespace UtilsLib
 
 		public static void SignalStarted()
 		{
-			using (EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
+			using (EventWaitHandle AgentsStartedEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
 				EventAgentsStarted))
 			{
-				ExitCollectorEvent.Set();
+				AgentsStartedEvent.Set();
 			}
 		}
 
 		public static void SignalSuccess()
 		{
-			using (EventWaitHandle ExitCollectorEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
+			using (EventWaitHandle AgentsSuccessEvent = new EventWaitHandle(false, EventResetMode.AutoReset,
 				EventAgentsSuccess))
 			{
-				ExitCollectorEvent.Set();
+				AgentsSuccessEvent.Set();
 			}
 		}
 

@@ -135,9 +135,9 @@ namespace UtilsLib
             string headerData = "";
             headerData += Version + " " + StatusCode + EndOfLine;
 
-            foreach (KeyValuePair<string, string> ht in properties)
+            foreach (KeyValuePair<string, string> property in properties)
             {
-                headerData += Convert.ToString(ht.Key) + ": " + ht.Value + EndOfLine;
+                headerData += Convert.ToString(property.Key) + ": " + property.Value + EndOfLine;
             }
             headerData += EndOfHeader;
             // Done last so that both the line ends and the blank-line terminator are converted.

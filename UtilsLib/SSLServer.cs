@@ -461,16 +461,16 @@ namespace UtilsLib
 
                 Dictionary<int, int> asciiBytes = Common.Common.checkAscii(arrIppData);
 
-                string temp = System.Text.Encoding.ASCII.GetString(arrIppData);
+                string ippText = System.Text.Encoding.ASCII.GetString(arrIppData);
 
-                int offset = temp.IndexOf("\r\n\r\n");
+                int offset = ippText.IndexOf("\r\n\r\n");
                 if (offset > 0)
                 {
                     if ((offset + 4) != arrIppData.Length)
-                        temp = temp.Remove(0, offset + 4);
+                        ippText = ippText.Remove(0, offset + 4);
                 }
 
-                arrTempIppData = System.Text.Encoding.Default.GetBytes(temp);
+                arrTempIppData = System.Text.Encoding.Default.GetBytes(ippText);
                 //Append the Characters back in the proper indexes
 
                 extMessageOffset = CheckLJHeader(arrTempIppData);

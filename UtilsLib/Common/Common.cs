@@ -96,14 +96,14 @@ namespace UtilsLib.Common
 		/// Maps the index of every byte above 127 to its value; an empty result means the input is
 		/// plain ASCII.
 		/// </summary>
-		public static Dictionary<int, int> checkAscii(byte[] result)
+		public static Dictionary<int, int> checkAscii(byte[] bytes)
 		{
 			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			for (int i = 0; i < result.Length; i++)
+			for (int i = 0; i < bytes.Length; i++)
 			{
-				if (result[i] > 127)
+				if (bytes[i] > 127)
 				{
-					dictionary.Add(i, result[i]);
+					dictionary.Add(i, bytes[i]);
 				}
 			}
 			return dictionary;
@@ -243,9 +243,9 @@ namespace UtilsLib.Common
 			return null;
 		}
 
-		public static bool HasAnyElementChildNodes(this XmlElement x)
+		public static bool HasAnyElementChildNodes(this XmlElement element)
 		{
-			foreach (var item in x.ChildNodes)
+			foreach (var item in element.ChildNodes)
 			{
 				if (((XmlNode)item).NodeType == XmlNodeType.Element)
 				{
@@ -255,9 +255,9 @@ namespace UtilsLib.Common
 			return false;
 		}
 
-		public static bool HasAnyElementChildNodes(this XmlNode x)
+		public static bool HasAnyElementChildNodes(this XmlNode node)
 		{
-			foreach (var item in x.ChildNodes)
+			foreach (var item in node.ChildNodes)
 			{
 				if (((XmlNode)item).NodeType == XmlNodeType.Element)
 				{

@@ -62,18 +62,18 @@ namespace UtilsLib.Common
 		/// Builds uppercase hex digits most significant first: 255 gives "FF". Negative input is
 		/// not handled by the digit switch.
 		/// </summary>
-		private static void ToHexadecimal(int n, out string result)
+		private static void ToHexadecimal(int integerValue, out string result)
 		{
-			if (n == 0)
+			if (integerValue == 0)
 			{
 				result = "";
 				return;
 			}
 
-			int remainder = (n % 16);
-			n = (n / 16);
+			int remainder = (integerValue % 16);
+			integerValue = (integerValue / 16);
 
-			ToHexadecimal(n, out result);
+			ToHexadecimal(integerValue, out result);
 
 			switch (remainder)
 			{

@@ -199,7 +199,7 @@ namespace UtilsLib
 			logger.Debug("UDP Listener Thread started");
 			// Overwritten by each ReceiveFrom with the sender's endpoint, which ProcessMessage and
 			// SendUnicastEx then use.
-			EndPoint vTempReceivePoint = (EndPoint)new IPEndPoint(
+			EndPoint vTempReceivePoint = new IPEndPoint(
 												System.Net.IPAddress.Any, 0);
 
 			while (true)

@@ -630,7 +630,7 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
             return deviceDescription.Trim();
         }
 
-        public string GetDeviceIdStringNodePath()
+        public string GetDeviceIdString()
         {
             ILog logger = new LogManager(MethodBase.GetCurrentMethod());
             string deviceIDString = "";

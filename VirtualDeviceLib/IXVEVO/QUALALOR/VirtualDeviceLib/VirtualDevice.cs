@@ -260,10 +260,10 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
                         return deviceManufacturer.Trim();
                     case DeviceDetails.ProductConfigDyn:
                         // The inner element comes from the ProductConfigDyn file.
-                        XmlElement xmlNode2 = xmlDoc["prdcfgdyn2:ProductConfigDyn"]["prdcfgdyn:ProductInformation"]["prdcfgdyn:Manufacturer"]["dd:Name"];
-                        if (xmlNode2 != null)
+                        XmlElement manufacturerNameNode = xmlDoc["prdcfgdyn2:ProductConfigDyn"]["prdcfgdyn:ProductInformation"]["prdcfgdyn:Manufacturer"]["dd:Name"];
+                        if (manufacturerNameNode != null)
                         {
-                            deviceManufacturer = xmlNode2.FirstChild.InnerText;  // first child is manufacturer
+                            deviceManufacturer = manufacturerNameNode.FirstChild.InnerText;  // first child is manufacturer
                         }
                         break;
                 }
@@ -296,10 +296,10 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
                         }
                         break;
                     case DeviceDetails.ProbeMatch:
-                        XmlElement xmlnode1 = xmlDoc["wsd:ProbeMatch"]["hpd:VendorExtension"]["pwg:SerialNumber"];
-                        if (xmlnode1 != null)
+                        XmlElement probeMatchSerialNode = xmlDoc["wsd:ProbeMatch"]["hpd:VendorExtension"]["pwg:SerialNumber"];
+                        if (probeMatchSerialNode != null)
                         {
-                            deviceSerialNum = xmlnode1.InnerText;
+                            deviceSerialNum = probeMatchSerialNode.InnerText;
                         }
                         else
                         {
@@ -308,10 +308,10 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
                         break;
                     case DeviceDetails.ProductConfigDyn:
                         var node = xmlDoc.DocumentElement; 
-                        XmlElement xmlNode2 = xmlDoc["prdcfgdyn2:ProductConfigDyn"]["prdcfgdyn:ProductInformation"]["dd:SerialNumber"];
-                        if (xmlNode2 != null)
+                        XmlElement productConfigSerialNode = xmlDoc["prdcfgdyn2:ProductConfigDyn"]["prdcfgdyn:ProductInformation"]["dd:SerialNumber"];
+                        if (productConfigSerialNode != null)
                         {
-                            deviceSerialNum = xmlNode2.InnerText;
+                            deviceSerialNum = productConfigSerialNode.InnerText;
                         }
                         break;
                 }
@@ -584,10 +584,10 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
                         break;
                     case DeviceDetails.ProductConfigDyn:
                         var node = xmlDoc.DocumentElement; 
-                        XmlElement xmlNode1 = xmlDoc["prdcfgdyn2:ProductConfigDyn"]["prdcfgdyn:ProductInformation"]["dd:MakeAndModelFamily"];
-                        if (xmlNode1 != null)
+                        XmlElement makeAndModelNode = xmlDoc["prdcfgdyn2:ProductConfigDyn"]["prdcfgdyn:ProductInformation"]["dd:MakeAndModelFamily"];
+                        if (makeAndModelNode != null)
                         {
-                            deviceMakeAndModel = xmlNode1.InnerText;
+                            deviceMakeAndModel = makeAndModelNode.InnerText;
                         }
                         break;
                 }

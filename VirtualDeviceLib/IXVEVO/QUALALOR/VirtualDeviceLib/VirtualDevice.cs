@@ -551,12 +551,12 @@ namespace IXVEVO.QUALALOR.VirtualDeviceLib
                     string[] devArray = deviceId.Split(';');
                     foreach (string inValue in devArray)
                     {
-                        string[] tmpArray = inValue.Split(':');
-                        if (tmpArray.Length > 1)
+                        string[] keyValue = inValue.Split(':');
+                        if (keyValue.Length > 1)
                         {
                             // A repeated key throws, and the catch then returns only the pairs
                             // read before it.
-                            dictionary.Add(tmpArray[0].Trim(), tmpArray[1].Trim());
+                            dictionary.Add(keyValue[0].Trim(), keyValue[1].Trim());
                         }
                     }
                 }

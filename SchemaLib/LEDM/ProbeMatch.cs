@@ -59,8 +59,8 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                         if (node.Name.Trim() == "hpd:VendorExtension")
                         {
                             // Update Mac Address
-                            XmlNode ipNode = node?["dd:HardwareAddress"];
-                            if (ipNode == null)
+                            XmlNode macNode = node?["dd:HardwareAddress"];
+                            if (macNode == null)
                             {
                                 iLog.Error(
                                     @"Cannot load 'hpd:VendorExtension'/'dd:HardwareAddress' element. Error : Invalid XML.");
@@ -69,7 +69,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
 
                             // The MAC is written exactly as given, with no case change, unlike
                             // Adapters, which uppercases it.
-                            ipNode.InnerText = macAddress;
+                            macNode.InnerText = macAddress;
                             isMacAdressChanged = true;
                         }
                     }

@@ -28,16 +28,16 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
             ILog log = new LogManager(MethodInfo.GetCurrentMethod());
             try
             {
-                List<Status> list = new List<Status>();
-                list = GetAllCurrentStatusDetails();
+                List<Status> statuses = new List<Status>();
+                statuses = GetAllCurrentStatusDetails();
                 // Keeps the first entry per category, then sorts by severity and priority. Alerts
                 // come before plain statuses in the input, so an alert wins over a status of the
                 // same category.
-                list = list.GroupBy(p => p.Category).Select(g => g.First())
+                statuses = statuses.GroupBy(p => p.Category).Select(g => g.First())
                            .OrderBy(x => x.Severity).ThenBy(x => x.Priority)
                            .ToList();
-                if (list != null && list.Count > 0)
-                    return list[0];
+                if (statuses != null && statuses.Count > 0)
+                    return statuses[0];
             }
             catch { }
             // Reached on an exception and also on an empty list, so "no status" and a failure both
@@ -195,11 +195,11 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                 {
                     XmlNamespaceManager nsmgr = GetNamespaceManager();
                     XmlNodeList nodelist = DoccumentRootElement.GetElementsByTagName("psdyn:Status");
-                    foreach (XmlNode n in nodelist)
+                    foreach (XmlNode statusNode in nodelist)
                     {
-                        if (n != null)
+                        if (statusNode != null)
                         {
-                            XmlNode child = n.SelectSingleNode("pscat:StatusCategory", nsmgr);
+                            XmlNode child = statusNode.SelectSingleNode("pscat:StatusCategory", nsmgr);
                             if (child != null)
                             {
                                 string currentStatus = child.InnerText;
@@ -366,7 +366,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     // The selected value is unused; the call only tests the request's shape. A
                     // missing node or malformed XML throws and gives false. If the file fails to
                     // load, the request is not parsed and the method returns false.
-                    string stringID = requestDoc.DocumentElement.SelectSingleNode("/*/*[local-name()='AlertTable']/*[local-name()='Alert']/*[local-name()='ProductStatusAlertID']").InnerText;
+                    string alertId = requestDoc.DocumentElement.SelectSingleNode("/*/*[local-name()='AlertTable']/*[local-name()='Alert']/*[local-name()='ProductStatusAlertID']").InnerText;
                     return true;
                 }
             }
@@ -381,7 +381,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
         public string GetStringID()
         {
             ILog log = new LogManager(MethodInfo.GetCurrentMethod());
-            string severity = string.Empty;
+            string stringId = string.Empty;
             if (Load())
             {
                 try
@@ -389,12 +389,12 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     XmlNamespaceManager nsmgr = GetNamespaceManager();
                     // Prefers the first status's StringId and falls back to the first alert's only
                     // when that text is empty. A missing node throws and leaves the result empty.
-                    severity = DoccumentRootElement.SelectSingleNode("psdyn:Status", nsmgr)
+                    stringId = DoccumentRootElement.SelectSingleNode("psdyn:Status", nsmgr)
                                                 .SelectSingleNode("locid:StringId", nsmgr)
                                                 .InnerText;
-                    if (severity == string.Empty)
+                    if (stringId == string.Empty)
                     {
-                        severity = DoccumentRootElement.SelectSingleNode("psdyn:AlertTable", nsmgr)
+                        stringId = DoccumentRootElement.SelectSingleNode("psdyn:AlertTable", nsmgr)
                                                    .SelectSingleNode("psdyn:Alert", nsmgr)
                                                    .SelectSingleNode("locid:StringId", nsmgr)
                                                    .InnerText;
@@ -405,7 +405,7 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                     log.Error("Failed to get severity details. Unexpected error : " + ex.Message);
                 }
             }
-            return severity;
+            return stringId;
         }
 
         private string GetModificationNumber()

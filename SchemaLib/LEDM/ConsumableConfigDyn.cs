@@ -177,10 +177,10 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                             XmlNode availableAction = consInfo.SelectSingleNode("dd:ConsumableStateAvailableActions", nsmgr);
                             availableAction.SelectSingleNode("dd:ConsumableState", nsmgr).InnerText = PutReqConsumableState;
 
-                            XmlDocument temp1 = new XmlDocument();
+                            XmlDocument tempDocument = new XmlDocument();
                             // Each call appends a new SelectedAction and does not replace an
                             // existing one, so repeated calls add duplicates.
-                            XmlNode tempEle = temp1.CreateElement("dd:SelectedAction", "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
+                            XmlNode tempEle = tempDocument.CreateElement("dd:SelectedAction", "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
                             tempEle.InnerText = PutReqSelectedAction;
                             // The element is built in a scratch document and then imported,
                             // because a node can only be appended within its own owner document.

@@ -298,10 +298,8 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
                 modElement.InnerText = ModificationNumber;
                 alertTableEle.AppendChild(modElement);
 
-                XmlNode status1 = doccument.ImportNode(statesEle, true);
-                DoccumentRootElement.AppendChild(status1);
-                XmlNode alert1 = doccument.ImportNode(alertTableEle, true);
-                DoccumentRootElement.AppendChild(alert1);
+                DoccumentRootElement.AppendChild(doccument.ImportNode(statesEle, true));
+                DoccumentRootElement.AppendChild(doccument.ImportNode(alertTableEle, true));
                 // The new Status and AlertTable go at the end of the root, after any remaining
                 // elements.
                 return Save();
@@ -315,11 +313,10 @@ namespace IXVEVO.QUALALOR.SchemaLib.LEDM
 
         public string GetXml(string url)
         {
-            string fileName = url;
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             readerSettings.IgnoreWhitespace = true;
             // Returns the file's XML with insignificant whitespace dropped.
-            using (XmlReader reader = XmlReader.Create(fileName, readerSettings))
+            using (XmlReader reader = XmlReader.Create(url, readerSettings))
             using (StringWriter stringWriter = new StringWriter())
             {
                 using (XmlWriter xmlWriter = XmlWriter.Create(stringWriter))

@@ -591,7 +591,7 @@ namespace IPPLib
                                     if ((UtilsLib.PrintJobManager.Jobstatus == UtilsLib.PrintJobManager.PrintJobStatus.ReceivingPrintData) && (pattern == "printer-state"))
                                     {
                                         //Check print status and update status to processing
-                                        Attribute.Value = new byte[] { (byte)0x00, (byte)0x00, (byte)0x00, (byte)0x04 };
+                                        Attribute.Value = new byte[] { 0x00, 0x00, 0x00, 0x04 };
                                     }
 
                                     if (pattern == "printer-uuid")

@@ -50,7 +50,7 @@ namespace IPPLib
 
             ILog log = new LogManager(MethodInfo.GetCurrentMethod());
 
-            if (Convert.ToSubArray<Byte>(arryData, attributeTagPosition, 1)[0] == (byte)IPPRequestMessageAttributeConstant.EndTag)
+            if (Convert.ToSubArray<Byte>(arryData, attributeTagPosition, 1)[0] == IPPRequestMessageAttributeConstant.EndTag)
             {
                 log.Debug("No Operation Attributes");
                 return IPPLib.Enumerations.ProcessMessageCode.NoOperationAttr;
@@ -78,21 +78,21 @@ namespace IPPLib
         public ProcessMessageCode ValidateIPPRequest(Byte[] arryData)
         {
             ILog log = new LogManager(MethodInfo.GetCurrentMethod());
-            if (arryData[(int)IPPRequestAttributesTagPosition.AttributeNaturalLangauge] != (byte)IPPRequestMessageAttributeConstant.AttributeNaturalLangauge &&
-                arryData[(int)IPPRequestAttributesTagPosition.AttributeCharSetTag] == (byte)IPPRequestMessageAttributeConstant.AttributeCharSetTag)
+            if (arryData[IPPRequestAttributesTagPosition.AttributeNaturalLangauge] != IPPRequestMessageAttributeConstant.AttributeNaturalLangauge &&
+                arryData[IPPRequestAttributesTagPosition.AttributeCharSetTag] == IPPRequestMessageAttributeConstant.AttributeCharSetTag)
             {
                 log.Debug("No natural language");
                 return IPPLib.Enumerations.ProcessMessageCode.NoNaturalLan;
             }
 
-            if (arryData[(int)IPPRequestAttributesTagPosition.AttributeCharSetTag] == (byte)IPPRequestMessageAttributeConstant.AttributeNaturalLangauge)
+            if (arryData[IPPRequestAttributesTagPosition.AttributeCharSetTag] == IPPRequestMessageAttributeConstant.AttributeNaturalLangauge)
             {
                 log.Debug("No charset or ordering error");
                 return IPPLib.Enumerations.ProcessMessageCode.NoChar;
             }
 
-            if (arryData[(int)IPPRequestAttributesTagPosition.PrinterUri] == (byte)IPPRequestMessageAttributeConstant.EndTag &&
-                arryData[(int)IPPRequestAttributesTagPosition.AttributeNaturalLangauge] == (byte)IPPRequestMessageAttributeConstant.AttributeNaturalLangauge)
+            if (arryData[IPPRequestAttributesTagPosition.PrinterUri] == IPPRequestMessageAttributeConstant.EndTag &&
+                arryData[IPPRequestAttributesTagPosition.AttributeNaturalLangauge] == IPPRequestMessageAttributeConstant.AttributeNaturalLangauge)
             {
                 log.Debug("No printer uri");
                 return IPPLib.Enumerations.ProcessMessageCode.NoPrintUri;

@@ -1231,10 +1231,9 @@ namespace IPPLib
                                 p = (p - startpos) - 4;
                             }
 
-                            int temp = itm.Value;
                             // Any position outside the stripped buffer throws, and the empty catch
                             // skips that byte only.
-                            encodedString[p] = Byte.Parse(temp.ToString());
+                            encodedString[p] = Byte.Parse(itm.Value.ToString());
                         }
                         catch { }
                     }

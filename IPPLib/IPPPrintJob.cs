@@ -137,8 +137,7 @@ namespace IPPLib
 
 
                 log.Debug("IPP print job processed successfully");
-                var name = "IPP Print - " + this.DocumentFormat;
-                CSharpAnalytics.AutoMeasurement.Client.TrackEvent(name, "Printing", "IPP Print");
+                CSharpAnalytics.AutoMeasurement.Client.TrackEvent("IPP Print - " + this.DocumentFormat, "Printing", "IPP Print");
 
 
                 bFoundStartJobTag = false;

@@ -259,9 +259,7 @@ namespace IPPLib
                             printerStateReason = printerStateReason.Remove(index, replace_string.Length);
                         }
 
-                        var recordSuccessStatus = GetSolution(printerStateReason);
-
-                        OnStatusUpdate(new StatusUpdateEventArgs(string.Format("\t IPP - FAILED\r\n\t\t" + recordSuccessStatus.ToUpper()), RecorderLogLevel.OperationError));
+                        OnStatusUpdate(new StatusUpdateEventArgs(string.Format("\t IPP - FAILED\r\n\t\t" + GetSolution(printerStateReason).ToUpper()), RecorderLogLevel.OperationError));
                     }
                 }
             }

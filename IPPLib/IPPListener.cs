@@ -47,10 +47,10 @@ namespace IPPLib
         /// Initializes a new instance of the <see cref="IPPListener"/> class.
         /// </summary>
         /// <param name="cjvDevice">The IPP Virtual device.</param>
-        public IPPListener(VirtualDeviceLib.CJVirtualDevice cjvDevice) : base(cjvDevice.NetworkInfo.IpAddressToString, 631)
+        public IPPListener(VirtualDeviceLib.CJVirtualDevice cjvDevice) : base(cjvDevice.NetworkInfo.IpAddressToString, Constants.IppPort)
         {
             // The port the server binds, so the port checks in ProcessMessage apply to it.
-            this.ippport = 631;
+            this.ippport = Constants.IppPort;
             this.SetDefaultValues(cjvDevice);
         }
 
@@ -148,7 +148,7 @@ namespace IPPLib
                 // with only IPPS support, port 632 with only plain IPP support, or an unknown
                 // protocol. In those cases no response body is built, so responseLength stays 0
                 // and SetHeader takes its empty branch.
-                if ((ippport == 631 && printSupportedProtocol == Constants.PRINT_SUPPORTED_PROTOCOL.IPPS_SUPPORT)
+                if ((ippport == Constants.IppPort && printSupportedProtocol == Constants.PRINT_SUPPORTED_PROTOCOL.IPPS_SUPPORT)
                     || (ippport == 632 && printSupportedProtocol == Constants.PRINT_SUPPORTED_PROTOCOL.IPP_SUPPORT)
                     || printSupportedProtocol == Constants.PRINT_SUPPORTED_PROTOCOL.NONE)
                 {

@@ -509,7 +509,7 @@ namespace IPPLib
             
             // Operation 6 is Send-Document. It is checked with the send-document rules, and every
             // other operation is checked with the Print-Job/Print-URI rules.
-            if (ippRequest.OperationId[1].Equals(6))
+            if (ippRequest.OperationId[1].Equals((byte)OperationId.SendDocument))
             {
                 if ((ippValidator.ValidateSendDocAttribute(ippRequest.GetAttributeList()) != ProcessMessageCode.ProcessSuccess))
                 {
@@ -527,7 +527,7 @@ namespace IPPLib
 
             // Sets the shared attribute group tag to 0x02, the job-attributes group, for the
             // attributes added next.
-            IPPMessage.AttributeGroupTag = new byte[] { 0x02 };
+            IPPMessage.AttributeGroupTag = new byte[] { (byte)TagOfAttributes.Job };
 
             // The reply describes this job: its id and uri are set here from the id its file was
             // saved under (or Create-Job or Print-URI reserved), which is then freed for the next
@@ -576,7 +576,7 @@ namespace IPPLib
             // is added when any attributes are requested.
             List<string> attributes = new List<string>(new string[] { @"all" });
            
-            IPPMessage.AttributeGroupTag = new byte[] { 0x02 };
+            IPPMessage.AttributeGroupTag = new byte[] { (byte)TagOfAttributes.Job };
 
             IPPRequestValidator ippValidator = new IPPRequestValidator();
 
@@ -612,7 +612,7 @@ namespace IPPLib
             log.Debug(string.Format("Creating response for the operation :'{0}'", OperationId.CreateJob));
 
             IPPMessage response = new IPPMessage(versionNumber, requestId, ActionType.Response);
-            IPPMessage.AttributeGroupTag = new byte[] { 0x02 };
+            IPPMessage.AttributeGroupTag = new byte[] { (byte)TagOfAttributes.Job };
             // Reserves the job's id: Send-Document saves the document under it.
             SetJobAttributes();
 
@@ -641,7 +641,7 @@ namespace IPPLib
             ILog log = new LogManager(MethodInfo.GetCurrentMethod());
             log.Debug(string.Format("Creating response for the operation:'{0}'", OperationId.ValidateJob));
             IPPMessage response = new IPPMessage(versionNumber, requestId, ActionType.Response);
-            IPPMessage.AttributeGroupTag = new byte[] { 0x05 };
+            IPPMessage.AttributeGroupTag = new byte[] { (byte)TagOfAttributes.Unsupportedgruop };
             return response;
         }
 
@@ -663,7 +663,7 @@ namespace IPPLib
             // timestamps but not a second job-state.
             List<string> attributes = new List<string>(new string[] { "" });
             IPPMessage response = new IPPMessage(versionNumber, requestId, ActionType.Response);
-            IPPMessage.AttributeGroupTag = new byte[] { 0x02 };
+            IPPMessage.AttributeGroupTag = new byte[] { (byte)TagOfAttributes.Job };
 
             string printerUriString = string.Format("ipp://{0}/ipp/print", CJDevice.NetworkInfo.IpAddress);
             response.Attributes.Add(new IPPMessageAttribute((byte)TagOfAttributes.Uri, "job-printer-uri", printerUriString));
@@ -735,7 +735,7 @@ namespace IPPLib
             {
                 IPPMessage printerFileMessage = new IPPMessage(ActionType.Response);
                 byte[] jsonData = UtilsLib.Path.GetFileContentAsBytes(printXmlPath);
-                IPPMessage.AttributeGroupTag = new byte[] { 0x04 };
+                IPPMessage.AttributeGroupTag = new byte[] { (byte)TagOfAttributes.Printer };
                 // Set before parsing, so the parsed attributes can pick up this device's UUID and
                 // the group tag 0x04, the printer-attributes group.
                 IPPMessage.UUID = "urn:uuid:" + CJDevice.DeviceInfo.UUID;

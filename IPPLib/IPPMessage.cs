@@ -278,7 +278,7 @@ namespace IPPLib
             ProcessMessageCode errorValue = this.SetIppMessageProperties(connectionId, arryData, ref index, ippPrintJob);
 
             // A nonzero code from header validation ends processing before any attribute is read.
-            if (errorValue != 0)
+            if (errorValue != ProcessMessageCode.ProcessReset)
             {
                 return errorValue;
             }
@@ -288,7 +288,7 @@ namespace IPPLib
 
             // The loop assumes an end-of-attributes tag is present. Without one, ToSubArray fails
             // past the end of the buffer.
-            while (attribute.Tag[0] != 0x03)
+            while (attribute.Tag[0] != (byte)IppTagValue.End)
             {
                 attribute.SetIPPMessageAttribute(arryData, ref index);
                 // A tag of 0x04 is a group delimiter, not an attribute, so it is neither recorded
@@ -324,11 +324,11 @@ namespace IPPLib
 
                 // A Send-Document (0x06) or Print-Job (0x02) with no data after the end tag
                 // returns ProcessReset so the data is awaited, whatever the validator decided.
-                if (OperationId[1] == 0x06 && index >= totalCount)
+                if (OperationId[1] == (byte)Enumerations.OperationId.SendDocument && index >= totalCount)
                 {
                     errorValue = ProcessMessageCode.ProcessReset;
                 }
-                if (OperationId[1] == 0x02 && index >= totalCount)
+                if (OperationId[1] == (byte)Enumerations.OperationId.PrintJob && index >= totalCount)
                 {
                     errorValue = ProcessMessageCode.ProcessReset;
                 }
@@ -646,7 +646,7 @@ namespace IPPLib
                     // Distinct compares object references, so only an attribute added twice as the
                     // same object is removed.
                     attributeList = attributeList.Distinct().ToList();
-                    _endOfTag = new byte[] { 0x03 };
+                    _endOfTag = new byte[] { (byte)IppTagValue.End };
                 }
                 }
             catch
@@ -880,8 +880,8 @@ namespace IPPLib
             try
             {
                 this.VersionNumber = new byte[] { 0x01, 0x01 };
-                this._operationAttributesTag = new byte[] { 0x01 };
-                this._endOfTag = new byte[] { 0x03 };
+                this._operationAttributesTag = new byte[] { (byte)IppTagValue.Operation };
+                this._endOfTag = new byte[] { (byte)IppTagValue.End };
                 this._data = new byte[] { };
                 this.Attributes = new List<IPPMessageAttribute>();
 
@@ -917,7 +917,7 @@ namespace IPPLib
         /// </summary>
         private void AddAttributeCharset()
         {
-            IPPMessageAttribute attributeCharset = new IPPMessageAttribute(0x47, "attributes-charset", "utf-8");
+            IPPMessageAttribute attributeCharset = new IPPMessageAttribute((byte)IppTagValue.Charset, "attributes-charset", "utf-8");
 
             Attributes.Add(attributeCharset);
         }
@@ -929,20 +929,20 @@ namespace IPPLib
         {
             if (_isResponse)
             {
-                IPPMessageAttribute attributeLanguage = new IPPMessageAttribute(0x48, "attributes-natural-language", "en");
+                IPPMessageAttribute attributeLanguage = new IPPMessageAttribute((byte)IppTagValue.Language, "attributes-natural-language", "en");
 
                 if(processCode != ProcessMessageCode.ProcessSuccess)
                 {                    
                     // Non-success responses build the language attribute with the extra 0x04
                     // argument.
-                    attributeLanguage = new IPPMessageAttribute(0x48, "attributes-natural-language", "en", 0x04);
+                    attributeLanguage = new IPPMessageAttribute((byte)IppTagValue.Language, "attributes-natural-language", "en", 0x04);
                 }
 
                 Attributes.Add(attributeLanguage);
             }
             else
             {
-                IPPMessageAttribute attributeLanguage = new IPPMessageAttribute(0x48, "attributes-natural-language", "en");
+                IPPMessageAttribute attributeLanguage = new IPPMessageAttribute((byte)IppTagValue.Language, "attributes-natural-language", "en");
 
                 Attributes.Add(attributeLanguage);
             }
@@ -988,11 +988,11 @@ namespace IPPLib
             {
 
                 // A null address gives a relative URI, with no scheme or host.
-                IPPMessageAttribute printerUri = new IPPMessageAttribute(0x45, "printer-uri", ipAddress == null ? "/ipp/printer" : string.Format("ipp://{0}/ipp/printer", ipAddress));
+                IPPMessageAttribute printerUri = new IPPMessageAttribute((byte)IppTagValue.Uri, "printer-uri", ipAddress == null ? "/ipp/printer" : string.Format("ipp://{0}/ipp/printer", ipAddress));
 
                 this.Attributes.Add(printerUri);
 
-                IPPMessageAttribute requestedAttributes = new IPPMessageAttribute(0x44, "requested-attributes", "all");
+                IPPMessageAttribute requestedAttributes = new IPPMessageAttribute((byte)IppTagValue.Keyword, "requested-attributes", "all");
 
                 this.Attributes.Add(requestedAttributes);
 
@@ -1298,7 +1298,7 @@ namespace IPPLib
             IPPLib.IPPPrintJob ippPrintJob = new IPPLib.IPPPrintJob();
             ippPrintJob.IsStartJobAttributeFound = false;
 
-            if (errorValue == 0 && OperationId[1] == 0x06)
+            if (errorValue == ProcessMessageCode.ProcessReset && OperationId[1] == (byte)Enumerations.OperationId.SendDocument)
             {
                 // when operation id 0x0006 send document request triggered
                 // Print job will not trigger
@@ -1344,7 +1344,7 @@ namespace IPPLib
 
             errorValue = ippRequestValidator.ValidateNonOperationAttributes(arryData);
 
-            if (errorValue != 0)
+            if (errorValue != ProcessMessageCode.ProcessReset)
             {
                 return errorValue;
             }
@@ -1447,7 +1447,7 @@ namespace IPPLib
                 string newStr = regex.Replace(prevStr, new MatchEvaluator(m => ipAddress));
 
                 //add new value
-                IPPMessageAttribute attribute = new IPPMessageAttribute(0x45, "hp-driver-info-uri", newStr);
+                IPPMessageAttribute attribute = new IPPMessageAttribute((byte)IppTagValue.Uri, "hp-driver-info-uri", newStr);
 
                 IPPMessage.attributeList.Add(attribute);
             }

@@ -233,8 +233,8 @@ namespace IPPLib
             string attName = Encoding.ASCII.GetString(attributeObj.Name);
             switch (operationId)
             {
-                case 0x02:
-                case 0x05:
+                case (byte)OperationId.PrintJob:
+                case (byte)OperationId.CreateJob:
                     switch (attName)
                     {
                         case "requesting-user-name":
@@ -255,7 +255,7 @@ namespace IPPLib
                             break;
                     }
                     break;
-                case 0x06:
+                case (byte)OperationId.SendDocument:
                     if (attName.Equals("document-format"))
                         DocumentFormat = Encoding.ASCII.GetString(attributeObj.Value);
                     break;

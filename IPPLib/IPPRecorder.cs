@@ -46,7 +46,7 @@ namespace IPPLib
         #region CONSTRUCTORS
 
         public IPPRecorder(string ipAddress)
-            : base(ipAddress, 631)
+            : base(ipAddress, Constants.IppPort)
         {
             IpAddress = ipAddress;
         }

@@ -47,7 +47,7 @@ namespace IPPLib
         /// Initializes a new instance of the <see cref="IPPSListener"/> class.
         /// </summary>
         /// <param name="cjvDevice">device object</param>
-        public IPPSListener(CJVirtualDevice cjvDevice) : base(cjvDevice.NetworkInfo.IpAddressToString, 443)
+        public IPPSListener(CJVirtualDevice cjvDevice) : base(cjvDevice.NetworkInfo.IpAddressToString, Constants.IppsPort)
         {
             SetDefaultValues(cjvDevice);
         }
@@ -57,7 +57,7 @@ namespace IPPLib
         /// </summary>
         /// <param name="cjvDevice">device object.</param>
         /// <param name="sleepTime">Time of the sleep</param>
-        public IPPSListener(CJVirtualDevice cjvDevice, int sleepTime) : base(cjvDevice.NetworkInfo.IpAddressToString, 443)
+        public IPPSListener(CJVirtualDevice cjvDevice, int sleepTime) : base(cjvDevice.NetworkInfo.IpAddressToString, Constants.IppsPort)
         {
             SetDefaultValues(cjvDevice);
         }

@@ -33,9 +33,9 @@ namespace IPPLib
         public IPPMessageAttribute(byte tag, string name, string value)
         {
             Tag[0] = tag;
-            GetValue(name, value);
+            SetNameAndValue(name, value);
         }
-        private void GetValue(string name, string value)
+        private void SetNameAndValue(string name, string value)
         {
             if (name != null)
             {
@@ -53,15 +53,15 @@ namespace IPPLib
             Tag[0] = tag;
             EndTag = new byte[1];
             EndTag[0] = endTag;
-            GetValue(name, value);
+            SetNameAndValue(name, value);
         }
 
         public IPPMessageAttribute(byte tag, string name, byte[] value)
         {
             Tag[0] = tag;
-            GetValue(name, value);
+            SetNameAndValue(name, value);
         }
-        private void GetValue(string name, byte[] value)
+        private void SetNameAndValue(string name, byte[] value)
         {
             if (name != null)
             {
@@ -79,7 +79,7 @@ namespace IPPLib
             Tag[0] = tag;
             EndTag = new byte[1];
             EndTag[0] = endTag;
-            GetValue(name, value);
+            SetNameAndValue(name, value);
         }
 
         public void Dispose()
@@ -141,7 +141,7 @@ namespace IPPLib
         }
         public void SetIPPMessageAttribute(byte[] IPPMessageData, ref int index)
         {
-            byte[] attValue = new byte[0];
+            byte[] lengthBytes = new byte[0];
             #region Set Tag Values of pre-instantiated attributes.
 
             if (Tag[0] == 0x02)
@@ -153,13 +153,13 @@ namespace IPPLib
             {
                 this.SizeOfName = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, 2);
                 index = index + 2;
-                attValue = UtilsLib.Common.Common.CombineByteArrays(attValue, this.SizeOfName);
-                Array.Reverse(attValue);
+                lengthBytes = UtilsLib.Common.Common.CombineByteArrays(lengthBytes, this.SizeOfName);
+                Array.Reverse(lengthBytes);
                 try
                 {
-                    int nameint = UtilsLib.Common.Convert.ToInteger(attValue);
-                    this.Name = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, nameint);
-                    index = index + nameint;
+                    int nameLength = UtilsLib.Common.Convert.ToInteger(lengthBytes);
+                    this.Name = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, nameLength);
+                    index = index + nameLength;
                 }
                 catch
                 {
@@ -170,13 +170,13 @@ namespace IPPLib
 
                 this.SizeOfValue = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, 2);
                 index = index + 2;
-                attValue = new byte[0];
-                attValue = UtilsLib.Common.Common.CombineByteArrays(attValue, this.SizeOfValue);
-                Array.Reverse(attValue);
-                int valueint = UtilsLib.Common.Convert.ToInteger(attValue);
-                this.Value = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, valueint);
+                lengthBytes = new byte[0];
+                lengthBytes = UtilsLib.Common.Common.CombineByteArrays(lengthBytes, this.SizeOfValue);
+                Array.Reverse(lengthBytes);
+                int valueLength = UtilsLib.Common.Convert.ToInteger(lengthBytes);
+                this.Value = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, valueLength);
                 string value = Encoding.ASCII.GetString(this.Value);
-                index = index + valueint;
+                index = index + valueLength;
             }
 
             #endregion

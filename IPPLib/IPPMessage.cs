@@ -351,15 +351,15 @@ namespace IPPLib
 
             bool break_out = false;
 
-            String pattern1 = pattern + @"-*";  //check if after attribute an - attached
+            String hyphenAfterPattern = pattern + @"-*";  //check if after attribute an - attached
 
-            String pattern2 = @"-" + pattern; //check for attribute after - attached
+            String hyphenBeforePattern = @"-" + pattern; //check for attribute after - attached
 
-            String pattern3 = pattern + @"[a-z]*"; //check for attribute after any character attached
+            String lettersAfterPattern = pattern + @"[a-z]*"; //check for attribute after any character attached
 
             try
             {
-                var matches = Regex.Matches(ippFileData, pattern3);
+                var matches = Regex.Matches(ippFileData, lettersAfterPattern);
 
                 if (matches.Count > 0)
                 {
@@ -394,12 +394,12 @@ namespace IPPLib
                 if(!break_out)
                 {
 
-                    var matches1 = Regex.Matches(ippFileData, pattern2);
+                    var hyphenBeforeMatches = Regex.Matches(ippFileData, hyphenBeforePattern);
                     List<int> index_list_new = new List<int>();
                     bool is_match_found = false;
-                    if (matches1.Count > 0)
+                    if (hyphenBeforeMatches.Count > 0)
                     {
-                        foreach (Match match in matches1)
+                        foreach (Match match in hyphenBeforeMatches)
                         {
                             is_match_found = true;
                             // Hyphen-prefixed hits belong to longer names such as "x-" + pattern.
@@ -427,12 +427,12 @@ namespace IPPLib
 
                     if (!break_out)
                     {
-                        var matches2 = Regex.Matches(ippFileData, pattern1);
+                        var hyphenAfterMatches = Regex.Matches(ippFileData, hyphenAfterPattern);
 
                         if (is_match_found)
                         {
 
-                            foreach (Match match in matches2)
+                            foreach (Match match in hyphenAfterMatches)
                             {
 
                                 if (pattern.Equals(match.Value))
@@ -458,7 +458,7 @@ namespace IPPLib
                         {
                                 // Without hyphen-prefixed hits, the last exact match in the text
                                 // wins.
-                                foreach (Match match in matches2)
+                                foreach (Match match in hyphenAfterMatches)
                                 {
 
                                     if (pattern.Equals(match.Value))
@@ -543,7 +543,7 @@ namespace IPPLib
 
                                 do
                                 {
-                                    byte[] TagValue = new byte[] { };
+                                    byte[] lengthBytes = new byte[] { };
 
                                     IPPMessageAttribute Attribute = new IPPMessageAttribute();
 
@@ -556,13 +556,13 @@ namespace IPPLib
                                     //size of name
                                     offset = offset + 2;
 
-                                    TagValue = Common.Common.CombineByteArrays(new byte[][] { TagValue, Attribute.SizeOfName });
+                                    lengthBytes = Common.Common.CombineByteArrays(new byte[][] { lengthBytes, Attribute.SizeOfName });
 
                                     // IPP lengths are big-endian; reversing gives the byte order
                                     // that ToInteger reads. For example, 00 0A reads as 10.
-                                    Array.Reverse(TagValue);
+                                    Array.Reverse(lengthBytes);
 
-                                    int namelength = Common.Convert.ToInteger(TagValue);
+                                    int namelength = Common.Convert.ToInteger(lengthBytes);
 
                                     Attribute.Name = Common.Convert.ToSubArray<byte>(ippMessageRecorded, offset, namelength);
 
@@ -574,12 +574,12 @@ namespace IPPLib
                                     //Offset incremented by 2 bytes
                                     offset = offset + 2;
 
-                                    TagValue = new byte[] { };
-                                    TagValue = Common.Common.CombineByteArrays(new byte[][] { TagValue, Attribute.SizeOfValue });
+                                    lengthBytes = new byte[] { };
+                                    lengthBytes = Common.Common.CombineByteArrays(new byte[][] { lengthBytes, Attribute.SizeOfValue });
 
-                                    Array.Reverse(TagValue);
+                                    Array.Reverse(lengthBytes);
 
-                                    int valuelength = Common.Convert.ToInteger(TagValue);
+                                    int valuelength = Common.Convert.ToInteger(lengthBytes);
 
                                     Attribute.Value = Common.Convert.ToSubArray<byte>(ippMessageRecorded, offset, valuelength);
 
@@ -766,11 +766,11 @@ namespace IPPLib
         {
             ILog Log = new LogManager(MethodBase.GetCurrentMethod());
 
-            var attributeList = GetAttributeList().Select(c => c.Name).ToList();
+            var attributeNames = GetAttributeList().Select(c => c.Name).ToList();
 
-            attributeList.RemoveAll(x => x == "");
+            attributeNames.RemoveAll(x => x == "");
 
-            return attributeList.Distinct().ToList();
+            return attributeNames.Distinct().ToList();
         }
 
         /// <summary>
@@ -1199,41 +1199,41 @@ namespace IPPLib
             try
             {
                 //Receive IPP data
-                var tempPrint = Common.Common.checkAscii(arrIppData);
-                string tmp = Encoding.ASCII.GetString(arrIppData);
+                var nonAsciiBytes = Common.Common.checkAscii(arrIppData);
+                string asciiText = Encoding.ASCII.GetString(arrIppData);
                 // The blank line ends the HTTP header. It is only skipped when something follows
                 // it; a buffer that is all header is kept whole.
-                int startpos = tmp.IndexOf("\r\n\r\n");
+                int startpos = asciiText.IndexOf("\r\n\r\n");
                 if (startpos > 0 && (startpos + 4) != arrIppData.Length)
                 {
-                    tmp = tmp.Remove(0, startpos + 4); // bypass HTTP header
+                    asciiText = asciiText.Remove(0, startpos + 4); // bypass HTTP header
                 }
                 // ASCII decoding turns bytes above 0x7F into '?', so the original bytes recorded
                 // by checkAscii are written back at their shifted positions below.
-                encodedString = System.Text.Encoding.Default.GetBytes(tmp);
+                encodedString = System.Text.Encoding.Default.GetBytes(asciiText);
 
                 index = this.CheckLJHeader(encodedString);
 
                 ippDataSize = encodedString.Length - index;
 
-                if(tempPrint.Any())
+                if(nonAsciiBytes.Any())
                 {
-                    foreach(var itm in tempPrint)
+                    foreach(var itm in nonAsciiBytes)
                     {
                         try
                         {
-                            int p = itm.Key;
+                            int position = itm.Key;
 
                             if (startpos > 0)
                             {
                                 // Positions were taken in the raw buffer, so they move back by the
                                 // header length plus the 4-byte CRLFCRLF.
-                                p = (p - startpos) - 4;
+                                position = (position - startpos) - 4;
                             }
 
                             // Any position outside the stripped buffer throws, and the empty catch
                             // skips that byte only.
-                            encodedString[p] = Byte.Parse(itm.Value.ToString());
+                            encodedString[position] = Byte.Parse(itm.Value.ToString());
                         }
                         catch { }
                     }

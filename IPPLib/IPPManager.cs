@@ -229,9 +229,9 @@ namespace IPPLib
 
             foreach (InkInformation ink in inkDetails)
             {
-                byte[] data1 = UtilsLib.Common.Convert.ToHexByteArray(ink.Level);
-                byte[] data2 = new byte[3];
-                byte[] inkLevel = Common.CombineByteArrays(data2, data1);
+                byte[] levelBytes = UtilsLib.Common.Convert.ToHexByteArray(ink.Level);
+                byte[] padding = new byte[3];
+                byte[] inkLevel = Common.CombineByteArrays(padding, levelBytes);
 
                 if (response.Count == 0)
                 {                   
@@ -571,7 +571,7 @@ namespace IPPLib
 
             ILog log = new LogManager(MethodInfo.GetCurrentMethod());
             bool isRequestedAttributesAvailable = false;
-            bool isJobStateNeeded = false;
+            bool isDefaultAttributesNeeded = false;
             // "all" is passed so that the full job attribute set, including state and timestamps,
             // is added when any attributes are requested.
             List<string> attributes = new List<string>(new string[] { @"all" });
@@ -582,9 +582,9 @@ namespace IPPLib
 
             IPPMessage response = new IPPMessage(ippRequest.VersionNumber, IPPMessage.RequestId, ippRequest.OperationId, ActionType.Response, ProcessMessageCode.ProcessSuccess);
 
-            ippValidator.ValidateGetJobRequest(ippRequest, out isRequestedAttributesAvailable, out isJobStateNeeded);
+            ippValidator.ValidateGetJobRequest(ippRequest, out isRequestedAttributesAvailable, out isDefaultAttributesNeeded);
 
-            if (isJobStateNeeded)
+            if (isDefaultAttributesNeeded)
             {
                 response = AddDefaultJobAttributes(response);
             }
@@ -719,8 +719,8 @@ namespace IPPLib
             log.Debug(string.Format("Creating response for the operation :'{0}'", OperationId.GetPrinterAttributes));
 
             IPPMessage response = new IPPMessage(ippRequest.VersionNumber, IPPMessage.RequestId, ActionType.Response);
-            IPPPrintJob obj = new IPPPrintJob();
-            obj.DeviceName = CJDevice.DeviceInfo.DeviceName;
+            IPPPrintJob ippJob = new IPPPrintJob();
+            ippJob.DeviceName = CJDevice.DeviceInfo.DeviceName;
 
             // The request id is saved because parsing the stored message can overwrite the shared
             // static IPPMessage.RequestId. It is restored before returning.
@@ -730,16 +730,16 @@ namespace IPPLib
             log.Debug("Requested Attributes are : " , requestedAttributevalues);
             
              
-            string printXmlPath = System.IO.Path.Combine(CJDevice.DeviceInfo.DeviceBaseDirectory, "IPP\\IPPMessage.bin");
-            if (File.Exists(printXmlPath))
+            string ippMessagePath = System.IO.Path.Combine(CJDevice.DeviceInfo.DeviceBaseDirectory, "IPP\\IPPMessage.bin");
+            if (File.Exists(ippMessagePath))
             {
                 IPPMessage printerFileMessage = new IPPMessage(ActionType.Response);
-                byte[] jsonData = UtilsLib.Path.GetFileContentAsBytes(printXmlPath);
+                byte[] ippMessageData = UtilsLib.Path.GetFileContentAsBytes(ippMessagePath);
                 IPPMessage.AttributeGroupTag = new byte[] { (byte)TagOfAttributes.Printer };
                 // Set before parsing, so the parsed attributes can pick up this device's UUID and
                 // the group tag 0x04, the printer-attributes group.
                 IPPMessage.UUID = "urn:uuid:" + CJDevice.DeviceInfo.UUID;
-                if (printerFileMessage.ParseDataFromIPPMessageFile(jsonData, requestedAttributevalues, CJDevice.NetworkInfo.MacAddress, CJDevice.NetworkInfo.IpAddressToString))
+                if (printerFileMessage.ParseDataFromIPPMessageFile(ippMessageData, requestedAttributevalues, CJDevice.NetworkInfo.MacAddress, CJDevice.NetworkInfo.IpAddressToString))
                 {
                     Dictionary<string,string> values = new Dictionary<string, string>();
                     values.Add("printer-state-message", "ready");
@@ -759,7 +759,7 @@ namespace IPPLib
             {
                 // Ink details are read once and shared by all marker-* attributes, so they stay
                 // consistent within one reply.
-                List<InkInformation> sinkDetails = new ConsumableConfigDyn(CJDevice).GetInkDetails();
+                List<InkInformation> inkDetails = new ConsumableConfigDyn(CJDevice).GetInkDetails();
                 foreach (string Requeststring in requestedAttributevalues)
                 {
                     List<IPPMessageAttribute> IPPAttributes = new List<IPPMessageAttribute>();
@@ -779,19 +779,19 @@ namespace IPPLib
                             break;
 
                         case "marker-names":
-                            IPPAttributes = this.GetMarkerNamesAttributes(sinkDetails);
+                            IPPAttributes = this.GetMarkerNamesAttributes(inkDetails);
                             break;
 
                         case "marker-colors":
-                            IPPAttributes = this.GetMarkerColorsAttributes(sinkDetails);
+                            IPPAttributes = this.GetMarkerColorsAttributes(inkDetails);
                             break;
 
                         case "marker-types":
-                            IPPAttributes = this.GetMarkerTypesAttributes(sinkDetails);
+                            IPPAttributes = this.GetMarkerTypesAttributes(inkDetails);
                             break;
 
                         case "marker-levels":
-                            IPPAttributes = this.GetMarkerLevelsAttributes(sinkDetails);
+                            IPPAttributes = this.GetMarkerLevelsAttributes(inkDetails);
                             break;
                     }
                     if (response != null)

@@ -1127,7 +1127,7 @@ namespace IPPLib
         {
             ILog Log = new LogManager(MethodInfo.GetCurrentMethod());
             string filePath = "";
-            filePath = AssemblyDirectory();
+            filePath = GetPrintSettingsFilePath();
             if (!string.IsNullOrEmpty(filePath))
             {
                 XmlDocument xmlD = new XmlDocument();
@@ -1172,7 +1172,7 @@ namespace IPPLib
         /// then in the folder of this assembly, and returns an empty string when neither has the
         /// file.
         /// </summary>
-        public static string AssemblyDirectory()
+        public static string GetPrintSettingsFilePath()
         {
             string result = System.AppDomain.CurrentDomain.BaseDirectory.Trim();
             result = result.TrimEnd('\\');

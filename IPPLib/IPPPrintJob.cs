@@ -155,10 +155,10 @@ namespace IPPLib
         /// <param name="docUri"></param>        
         public bool DownloadRemoteUriData(string docUri, string deviceName)
         {
-            IPPRequestValidator iCheck = new IPPRequestValidator();
+            IPPRequestValidator ippValidator = new IPPRequestValidator();
             try
             {
-                if (iCheck.ResourceExist(new Uri(docUri)))
+                if (ippValidator.ResourceExist(new Uri(docUri)))
                 {
 
                     using (WebClient wc = new WebClient())
@@ -196,7 +196,7 @@ namespace IPPLib
             PrintJobManager.Jobstatus = PrintJobManager.PrintJobStatus.Processing;
         }
 
-        private static void DownloadDataCompleted(string name, DownloadDataCompletedEventArgs arg)
+        private static void DownloadDataCompleted(string deviceName, DownloadDataCompletedEventArgs arg)
         {
             IPPPrintJob printJob = new IPPPrintJob();
             try
@@ -204,10 +204,10 @@ namespace IPPLib
                 if (PrintJobManager.Jobstatus != PrintJobManager.PrintJobStatus.Waiting
                     && arg.Result != null)
                 {
-                    PrintJobManager.GetJobID(name);
+                    PrintJobManager.GetJobID(deviceName);
                     PrintJobManager.GetPrintDocumentFormat(printJob.DocumentFormat);
                     PrintJobUtils.SaveBuffer(arg.Result);
-                    PrintJobManager.SaveJobFile(printJob.NoOfCopies, name, printJob.DocumentFormat);
+                    PrintJobManager.SaveJobFile(printJob.NoOfCopies, deviceName, printJob.DocumentFormat);
                     PrintJobManager.Jobid = null;
                     PrintJobManager.Jobstatus = PrintJobManager.PrintJobStatus.Ready;
                 }

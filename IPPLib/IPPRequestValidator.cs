@@ -177,10 +177,10 @@ namespace IPPLib
             List<string> lstAttName = new List<string> { "reference-uri-schemes-supported" };
             try
             {
-                var potentialResponseAttr = System.IO.Path.Combine(deviceBaseDirectory, @"IPP\IPPMessage.bin");
-                if (Uri.IsWellFormedUriString(docUri, UriKind.RelativeOrAbsolute) && File.Exists(potentialResponseAttr))
+                var ippMessageFilePath = System.IO.Path.Combine(deviceBaseDirectory, @"IPP\IPPMessage.bin");
+                if (Uri.IsWellFormedUriString(docUri, UriKind.RelativeOrAbsolute) && File.Exists(ippMessageFilePath))
                 {
-                    response.ParseDataFromIPPMessageFile(UtilsLib.Path.GetFileContentAsBytes(potentialResponseAttr), lstAttName, macAddress, ipAdd);
+                    response.ParseDataFromIPPMessageFile(UtilsLib.Path.GetFileContentAsBytes(ippMessageFilePath), lstAttName, macAddress, ipAdd);
                     isValid =
                         IPPMessage.attributeList.FindIndex(x => Encoding.ASCII.GetString(x.Value) == new Uri(docUri).Scheme) != -1;
                 }

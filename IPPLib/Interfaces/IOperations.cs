@@ -14,6 +14,6 @@ namespace IPPLib.Interfaces
         IPPMessage CancelJob(Byte[] versionNumber, Byte[] requestId);
         IPPMessage GetJobs(IPPMessage ippRequest, Byte[] reqId);
 
-        IPPMessage PrintUri(IPPMessage ippRequest, Byte[] p);
+        IPPMessage PrintUri(IPPMessage ippRequest, Byte[] requestId);
     }
 }

@@ -19,8 +19,8 @@ namespace IXVEVO.PSA.Win32AdapterServer.Models
 
             try
             {
-                bool bAppInfoEnabled = EnsureServiceIsRunning();
-                if (bAppInfoEnabled)
+                bool bServiceRunning = EnsureServiceIsRunning();
+                if (bServiceRunning)
                 {
                     (string appUserModelId, string packageFamilyname) = AppInfoHelper.GetAppInfo();
 

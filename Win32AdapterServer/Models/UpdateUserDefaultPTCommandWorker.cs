@@ -32,8 +32,8 @@ namespace IXVEVO.PSA.Win32AdapterServer.Models
                     throw new ArgumentNullException(nameof(_pipeCmd), "Command arguments cannot be null.");
                 }
 
-                var psk = new PTUpdateServiceManager();
-                bool result = psk.RunUpdatePTProcess();
+                var ptUpdateServiceManager = new PTUpdateServiceManager();
+                bool result = ptUpdateServiceManager.RunUpdatePTProcess();
 
                 if (result)
                 {

@@ -262,10 +262,10 @@ namespace IXVEVO.PSA.Win32AdapterServer.Models
             {
                 // The source is inside the package install folder, so this only works when running
                 // with package identity.
-                string serviceZipDirectory = Path.Combine(Windows.ApplicationModel.Package.Current.InstalledLocation.Path, SourceServiceFolder);
+                string sourceServiceDirectory = Path.Combine(Windows.ApplicationModel.Package.Current.InstalledLocation.Path, SourceServiceFolder);
                 string destinationPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), DestinationServiceFolder);
 
-                CopyDirectory(serviceZipDirectory, destinationPath, bCopySubFolder);
+                CopyDirectory(sourceServiceDirectory, destinationPath, bCopySubFolder);
             }
             catch (Exception)
             {

@@ -40,9 +40,9 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
                 InstalledPSAInfo info = null;
                 string Name = string.Empty;
                 string applicationIdValue = string.Empty;
-                foreach (dynamic r in results)
+                foreach (dynamic package in results)
                 {
-                    Name = r.Name;
+                    Name = package.Name;
                     // The package names are compared case-insensitively.
                     if (string.Compare(Name, @"AD2F1837.HPPrinterDriver", StringComparison.OrdinalIgnoreCase) == 0 ||
                         string.Compare(Name, @"BD7E993C.HPPSAControl", StringComparison.OrdinalIgnoreCase) == 0)
@@ -51,9 +51,9 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
                         // independent of later iterations.
                         info = new InstalledPSAInfo();
                         info.Name = Name;
-                        info.Version = r.Version;
-                        info.FamilyName = r.PackageFamilyName;
-                        string fullName = r.PackageFullName;
+                        info.Version = package.Version;
+                        info.FamilyName = package.PackageFamilyName;
+                        string fullName = package.PackageFullName;
 
                         using var ps = PowerShell.Create();
                         ps.AddCommand("Get-AppxPackageManifest")

@@ -70,10 +70,10 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
                                 XmlNodeList elementsByTagName = xmlPackageElement.GetElementsByTagName("Application");
                                 if ((elementsByTagName != null) && (elementsByTagName.Count > 0))
                                 {
-                                    var appIdAttribute = (XmlNode)elementsByTagName[0];
+                                    var firstElement = (XmlNode)elementsByTagName[0];
                                     // If there is no Id attribute, this is null and the Aumid ends
                                     // in "!" with nothing after it.
-                                    applicationIdValue = appIdAttribute.Attributes.GetNamedItem("Id")?.Value;
+                                    applicationIdValue = firstElement.Attributes.GetNamedItem("Id")?.Value;
 
                                     // For example, family "X_abc" and Id "App" give the Aumid
                                     // "X_abc!App".
@@ -81,13 +81,13 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
                                     elementsByTagName = xmlPackageElement.GetElementsByTagName("DisplayName");
                                     if ((elementsByTagName != null) && (elementsByTagName.Count > 0))
                                     {
-                                        appIdAttribute = (XmlNode)elementsByTagName[0];
+                                        firstElement = (XmlNode)elementsByTagName[0];
                                     }
-                                    else { appIdAttribute = null; }
+                                    else { firstElement = null; }
 
-                                    if (appIdAttribute != null)
+                                    if (firstElement != null)
                                     {
-                                        info.DisplayName = appIdAttribute.InnerText;
+                                        info.DisplayName = firstElement.InnerText;
                                     }
                                     else
                                     {

@@ -70,7 +70,7 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
                                 XmlNodeList elementsByTagName = xmlPackageElement.GetElementsByTagName("Application");
                                 if ((elementsByTagName != null) && (elementsByTagName.Count > 0))
                                 {
-                                    var firstElement = (XmlNode)elementsByTagName[0];
+                                    var firstElement = elementsByTagName[0];
                                     // If there is no Id attribute, this is null and the Aumid ends
                                     // in "!" with nothing after it.
                                     applicationIdValue = firstElement.Attributes.GetNamedItem("Id")?.Value;
@@ -81,7 +81,7 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Utils
                                     elementsByTagName = xmlPackageElement.GetElementsByTagName("DisplayName");
                                     if ((elementsByTagName != null) && (elementsByTagName.Count > 0))
                                     {
-                                        firstElement = (XmlNode)elementsByTagName[0];
+                                        firstElement = elementsByTagName[0];
                                     }
                                     else { firstElement = null; }
 

@@ -157,18 +157,20 @@ namespace IXVEVO.PSA.SmartPrintingInstaller.Tests
         [Fact]
         public void ServiceInstallPOGQueueInstallsByFamilyNameAndAumid()
         {
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Tools, "POTGSvc.exe") + "\" installPOGQueue K_pub K_pub!App") { UseShellExecute = false, RedirectStandardOutput = true };
-            start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            // A registry of its own, apart from this process's.
-            start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(dir, "registry");
-            using (Process service = Process.Start(start))
+            // Through the service's start, in this process: Mono can fail a process with exit code
+            // 1 when it ends while its timer thread starts, and the registry write starts it.
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
             {
-                string output = service.StandardOutput.ReadToEnd();
-                service.WaitForExit();
-
-                Assert.True(service.ExitCode == 0, output);
-                Assert.Contains("Association PSA and SmartPrintingQueue: Success", output);
+                Assert.Equal(0, global::POTGSvc.Program.Main(new[] { "installPOGQueue", "K_pub", "K_pub!App" }));
             }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Association PSA and SmartPrintingQueue: Success", output.ToString());
             Assert.Equal("IXVEVO Smart Printing\t127.0.0.1", State("Printers.txt"));
             Assert.Equal("K_pub", State("LoopbackExempt.txt"));
         }

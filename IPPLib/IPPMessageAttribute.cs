@@ -155,18 +155,11 @@ namespace IPPLib
                 index = index + 2;
                 lengthBytes = UtilsLib.Common.Common.CombineByteArrays(lengthBytes, this.SizeOfName);
                 Array.Reverse(lengthBytes);
-                try
-                {
-                    int nameLength = UtilsLib.Common.Convert.ToInteger(lengthBytes);
-                    this.Name = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, nameLength);
-                    index = index + nameLength;
-                }
-                catch
-                {
-                    // A name longer than the data leaves no offset for the value: the message is
-                    // not parsed further.
-                    throw;
-                }
+                // A name longer than the data throws here, as it leaves no offset for the value:
+                // the message is not parsed further.
+                int nameLength = UtilsLib.Common.Convert.ToInteger(lengthBytes);
+                this.Name = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, nameLength);
+                index = index + nameLength;
 
                 this.SizeOfValue = UtilsLib.Common.Convert.ToSubArray<byte>(IPPMessageData, index, 2);
                 index = index + 2;
